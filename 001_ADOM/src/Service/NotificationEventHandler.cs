@@ -1,0 +1,7 @@
+namespace Telsavex.ADOM.Service
+{
+    /// <summary>
+    /// Delegate to handle notification events
+    /// </summary>
+    internal delegate void NotificationEventHandler();
+}

@@ -1,0 +1,17 @@
+using Telsavex.Adom.Common.Basic.Diagnostics;
+using System.Management;
+
+namespace Telsavex.ADOM.Common.WMI
+{
+    #region Constants
+    public enum DomainRole : ushort
+    {
+        StandAloneWorkstation = 0,
+        MemberWorkstation = 1,
+        StandAloneServer = 2,
+        MemberServer = 3,
+        BackupDomainController = 4,
+        PrimaryDomainController = 5
+    }
+    #endregion
+}
