@@ -1,4 +1,3 @@
-using Telsavex.Adom.Common.Basic.Diagnostics;
 using System.Management;
 
 namespace Telsavex.ADOM.Common.WMI
@@ -7,6 +6,7 @@ namespace Telsavex.ADOM.Common.WMI
     public enum DomainRole : ushort
     {
         StandAloneWorkstation = 0,
+        StandaloneWorkstation = StandAloneWorkstation,
         MemberWorkstation = 1,
         StandAloneServer = 2,
         MemberServer = 3,

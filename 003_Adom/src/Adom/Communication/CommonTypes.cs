@@ -41,7 +41,17 @@ namespace Telsavex.ADOM.Common.Communication.CommonTypes
         FailedToLogIn,
         FailedExecute,
         FileDeleteFailed,
-        TaskCannotBeFound
+        TaskCannotBeFound,
+
+        Success = NoError,
+        DownloadProblem = DownloadFailed, DownloadError = DownloadFailed,
+        TimeOut = RunTimeOut, ExecutionTimedOut = RunTimeOut,
+        SuccessStringMissing = SuccessStringNotFound, ExecutionExpectedOutputNotReached = SuccessStringNotFound,
+        ReturnCodeMismatch = ReturnCodeInvalid, ExecutionIncorrectExitCode = ReturnCodeInvalid,
+        AdministrativeLoginFailed = FailedToLogIn,
+        RunError = FailedExecute, ExecutionFailed = FailedExecute,
+        CouldNotDeleteFile = FileDeleteFailed, DeletionError = FileDeleteFailed,
+        TaskNotFound = TaskCannotBeFound
     }
 
 
@@ -51,6 +61,9 @@ namespace Telsavex.ADOM.Common.Communication.CommonTypes
         NotFinished,
         InProgress,
         Finished,
+
+        Success = Finished,
+        NotPerformed = NotStarted,
     }
 
     #endregion
@@ -62,7 +75,11 @@ namespace Telsavex.ADOM.Common.Communication.CommonTypes
     {
         NormalExpire = 1,
         NeverExpires = 2,
-        HaveToBeChanged = 4
+        HaveToBeChanged = 4,
+
+        Value = NormalExpire, AlreadyExpired = NormalExpire,
+        PasswordNeverExpires = NeverExpires, NeverExpire = NeverExpires,
+        MustChangePassword = HaveToBeChanged, MustChangeOnNextLogon = HaveToBeChanged
     }
 
     #endregion
@@ -74,6 +91,9 @@ namespace Telsavex.ADOM.Common.Communication.CommonTypes
         Invalid = 1,
         Valid = 2,
         Cached = 4,
+
+        Error = Invalid,
+        Failure = Invalid,
     }
 
     #endregion

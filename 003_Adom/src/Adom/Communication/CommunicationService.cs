@@ -2,20 +2,14 @@
 
 using System;
 using System.Collections.Generic;
-using Telsavex.Adom.Common.Basic.Diagnostics;
 using System.DirectoryServices;
-using Telsavex.ADOM.Common.Ad;
 using Telsavex.ADOM.Common.Helpers;
 using Telsavex.ADOM.Common.Communication;
 using Telsavex.ADOM.Common.Helpers.Security;
 using Telsavex.ADOM.Common.WMI;
 
-#if !DESKTOP
-using Telsavex.ADOM.Common.Helpers.IO;
-using Telsavex.ADOM.Common.WorkerThreads;
-using Telsavex.ADOM.Common.WorkerThreadInfos;
-using Telsavex.ADOM.Common.Exceptions;
 using Telsavex.ADOM.Common.Communication.CommonTypes;
+#if !DESKTOP
 using System.Net.Sockets;
 #endif
 

@@ -7,5 +7,7 @@ namespace Telsavex.ADOM.Common.Helpers.Security
         Machine = 2,
         User = 3,
         Demo = 4,
+
+        Domain = DomainWide,
     }
 }

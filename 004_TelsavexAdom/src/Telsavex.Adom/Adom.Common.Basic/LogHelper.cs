@@ -38,7 +38,7 @@ namespace Telsavex.ADOM.Common
             target.FileName = SettingsManager.Logging.LogFileLocation;
             target.ArchiveFileName = SettingsManager.Logging.LogArchiveFilesLocation;
             target.ArchiveAboveSize = SettingsManager.Logging.MaxLogSize * 1024;
-            target.ArchiveNumbering = FileTarget.ArchiveNumberingMode.Sequence;
+            target.ArchiveNumbering = ArchiveNumberingMode.Sequence;
             target.MaxArchiveFiles = SettingsManager.Logging.MaxNumberOfLogFiles;
 
             LogLevel level;

@@ -1,6 +1,6 @@
 using System;
 
-using Telsavex.ADOM.Common.SettingsManager;
+using static Telsavex.ADOM.Common.SettingsManager;
 
 namespace Telsavex.ADOM.Common.Helpers.Security
 {

@@ -1,0 +1,78 @@
+using System;
+using System.Globalization;
+using System.Reflection;
+
+namespace Telsavex.Adom.CommonTypes.DownloadAndRun
+{
+    /// <summary>
+    /// A Download and Run task as it is defined in the settings:
+    /// key=value pairs separated by ';', the keys being the property names
+    /// (Id=setup;DownloadLocation=...;DestinationLocation=...;FileToRun=...;RunTimeOut=60000;SuccessReturnCode=0;Delete=true;Deadline=...)
+    /// </summary>
+    [Serializable]
+    public class DownloadAndRunTask
+    {
+        private const char PAIRS_SEPARATOR = ';';
+        private const char KEY_VALUE_SEPARATOR = '=';
+
+        public string Id { get; set; }
+        public string DownloadLocation { get; set; }
+        public string DestinationLocation { get; set; }
+        public string FileToRun { get; set; }
+        public string FileToRunArguments { get; set; }
+        /// <summary>milliseconds to wait for the run to end</summary>
+        public int RunTimeOut { get; set; } = 120000;
+        public string SuccessString { get; set; }
+        public int SuccessReturnCode { get; set; }
+        public string EmailForResults { get; set; }
+        public bool Reboot { get; set; }
+        public bool Delete { get; set; }
+        public DateTime? DownloadTime { get; set; }
+        public DateTime? RunTime { get; set; }
+        public DateTime? Deadline { get; set; }
+
+        public bool DownloadEnabled { get { return !string.IsNullOrEmpty(DownloadLocation); } }
+        public bool RunEnabled { get { return !string.IsNullOrEmpty(FileToRun); } }
+        public bool DeleteEnabled { get { return Delete; } }
+        public bool HasPassedDeadline { get { return Deadline.HasValue && Deadline.Value < DateTime.Now; } }
+
+        /// <returns>the task, or null if the value is malformed</returns>
+        public static DownloadAndRunTask Parse(string value)
+        {
+            if (string.IsNullOrEmpty(value))
+            {
+                return null;
+            }
+
+            DownloadAndRunTask task = new DownloadAndRunTask();
+            try
+            {
+                foreach (string pair in value.Split(PAIRS_SEPARATOR))
+                {
+                    int separatorIndex = pair.IndexOf(KEY_VALUE_SEPARATOR);
+                    if (separatorIndex < 0)
+                    {
+                        continue;
+                    }
+
+                    PropertyInfo property = typeof(DownloadAndRunTask).GetProperty(pair.Substring(0, separatorIndex).Trim());
+                    string propertyValue = pair.Substring(separatorIndex + 1).Trim();
+                    if (property == null || !property.CanWrite || propertyValue.Length == 0)
+                    {
+                        continue;
+                    }
+
+                    Type type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
+                    property.SetValue(task, Convert.ChangeType(propertyValue, type, CultureInfo.InvariantCulture), null);
+                }
+            }
+            catch (Exception ex)
+            {
+                Telsavex.ADOM.Common.LogHelper.LogWarning("Malformed download and run task : " + value + " " + ex.Message);
+                return null;
+            }
+
+            return string.IsNullOrEmpty(task.Id) ? null : task;
+        }
+    }
+}

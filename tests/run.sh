@@ -1,0 +1,24 @@
+#!/usr/bin/env bash
+# Builds everything and runs the tests under Mono; prints "N passed, N failed".
+set -u
+cd "$(dirname "$0")/.."
+ROOT=$PWD
+dotnet build Telsavex.ADOM.sln -nologo -v q || exit 1
+
+T=$(mktemp -d)
+export MONO_REGISTRY_PATH=$T/registry HOME=$T/home TMPDIR=$T/tmp
+mkdir -p "$MONO_REGISTRY_PATH" "$HOME" "$TMPDIR"
+
+RUNNER=$(ls -d ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe 2>/dev/null || ls /root/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
+mono "$RUNNER" "$ROOT/tests/Telsavex.Adom.Tests/bin/Debug/net48/Telsavex.Adom.Tests.dll" -xml "$T/results.xml" -noshadow
+status=$?
+
+if [ -f "$T/results.xml" ]; then
+  a=$(grep -o '<assembly [^>]*>' "$T/results.xml" | head -1)
+  v() { echo "$a" | sed -n "s/.* $1=\"\([0-9]*\)\".*/\1/p"; }
+  echo "$(v passed) passed, $(v failed) failed, $(v skipped) skipped"
+else
+  echo "0 passed, 1 failed"; status=1
+fi
+rm -rf "$T"
+exit $status
