@@ -5,11 +5,11 @@ cd "$(dirname "$0")/.."
 ROOT=$PWD
 dotnet build Telsavex.ADOM.sln -nologo -v q || exit 1
 
+RUNNER=$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe
 T=$(mktemp -d)
 export MONO_REGISTRY_PATH=$T/registry HOME=$T/home TMPDIR=$T/tmp
 mkdir -p "$MONO_REGISTRY_PATH" "$HOME" "$TMPDIR"
 
-RUNNER=$(ls -d ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe 2>/dev/null || ls /root/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
 mono "$RUNNER" "$ROOT/tests/Telsavex.Adom.Tests/bin/Debug/net48/Telsavex.Adom.Tests.dll" -xml "$T/results.xml" -noshadow
 status=$?
 

@@ -191,7 +191,7 @@ namespace Telsavex.ADOM.Common
 
             try
             {
-                RegistryKey settingsKey = localMachine.OpenSubKey(SETTINGS_REGISTRY_PATH + settingGroup);
+                using (RegistryKey settingsKey = localMachine.OpenSubKey(SETTINGS_REGISTRY_PATH + settingGroup))
 
                 if (settingsKey != null)
                     return settingsKey.GetValue(settingKey);
@@ -211,7 +211,7 @@ namespace Telsavex.ADOM.Common
 
             try
             {
-                RegistryKey settingsKey = localMachine.OpenSubKey(SETTINGS_POLICY_PATH + settingGroup);
+                using (RegistryKey settingsKey = localMachine.OpenSubKey(SETTINGS_POLICY_PATH + settingGroup))
 
                 if (settingsKey != null)
                     return settingsKey.GetValue(settingKey);
@@ -846,7 +846,7 @@ namespace Telsavex.ADOM.Common
                     List<String> result = new List<string>();
                     try
                     {
-                        RegistryKey policy = localMachine.OpenSubKey(SETTINGS_POLICY_PATH_10);
+                        using (RegistryKey policy = localMachine.OpenSubKey(SETTINGS_POLICY_PATH_10))
 
                         if (policy != null)
                         {

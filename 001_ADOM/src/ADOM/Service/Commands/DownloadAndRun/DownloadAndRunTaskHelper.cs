@@ -166,7 +166,7 @@ namespace Telsavex.Adom.Service.Commands.DownloadAndRun
                         bool successStringEmpty = string.IsNullOrEmpty(task.SuccessString);
                         bool returnCodeMatch = taskProcess.ExitCode == task.SuccessReturnCode;
 
-                        bool successStringMatched = output.Contains(task.SuccessString) || string.IsNullOrEmpty(task.SuccessString);
+                        bool successStringMatched = string.IsNullOrEmpty(task.SuccessString) || output.Contains(task.SuccessString);
 
                         if (successStringEmpty || !returnCodeMatch || !successStringMatched)
                         {

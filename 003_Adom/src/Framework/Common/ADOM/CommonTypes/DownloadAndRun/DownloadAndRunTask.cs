@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
 
@@ -73,6 +74,22 @@ namespace Telsavex.Adom.CommonTypes.DownloadAndRun
             }
 
             return string.IsNullOrEmpty(task.Id) ? null : task;
+        }
+
+        /// <returns>the task in the form that <see cref="Parse"/> reads</returns>
+        public override string ToString()
+        {
+            List<string> pairs = new List<string>();
+            foreach (PropertyInfo property in typeof(DownloadAndRunTask).GetProperties())
+            {
+                object value = property.CanWrite ? property.GetValue(this, null) : null;
+                if (value != null)
+                {
+                    pairs.Add(property.Name + KEY_VALUE_SEPARATOR + Convert.ToString(value, CultureInfo.InvariantCulture));
+                }
+            }
+
+            return string.Join(PAIRS_SEPARATOR.ToString(), pairs.ToArray());
         }
     }
 }

@@ -1,0 +1,146 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Microsoft.Win32;
+using Telsavex.Adom.Service.Communication;
+using Telsavex.ADOM.Common;
+using Telsavex.ADOM.Common.Communication;
+using Telsavex.ADOM.Common.Communication.CommonTypes;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Telsavex.Adom.Tests
+{
+    /// <summary>Records what the service tells the Control App</summary>
+    public class RecordingNotifier : Notifier
+    {
+        public static readonly List<string> Calls = new List<string>();
+        public static DownloadAndRunTaskInfo LastTask;
+
+        private static void Record(string call, DownloadAndRunTaskInfo task) { lock (Calls) { Calls.Add(call); LastTask = task; } }
+        public override void BackInUserDomainNotification() { Record("BackInUserDomain", null); }
+        public override void BackInMachineDomainNotification() { Record("BackInMachineDomain", null); }
+        public override void RestartRequiredNotification() { Record("RestartRequired", null); }
+        public override void UserAccountExpirePeriodExtended(TimeSpan extentionPeriod) { Record("AccountExtended", null); }
+        public override void MachineUnlocked() { Record("MachineUnlocked", null); }
+        public override void SuspendedStateChanged(bool suspend) { Record("Suspended", null); }
+        public override void NotifyTaskDownloadComplete(DownloadAndRunTaskInfo task, DownloadAndRunTaskError status) { Record("DownloadComplete:" + status, task); }
+        public override void NotifyTaskDownloadStarted(DownloadAndRunTaskInfo task) { Record("DownloadStarted", task); }
+        public override void NotifyTaskRunComplete(DownloadAndRunTaskInfo task, DownloadAndRunTaskError status) { Record("RunComplete:" + status, task); }
+        public override void NotifyTaskRunStarted(DownloadAndRunTaskInfo task) { Record("RunStarted", task); }
+        public override void GroupPolicyRefreshed() { Record("GroupPolicyRefreshed", null); }
+        public override void NotifyUserAccountDisabled(string userName, string userDomain) { Record("AccountDisabled:" + userName, null); }
+        public override void NotifyUserMustChangePassword(string userName, string userDomain) { Record("MustChangePassword:" + userName, null); }
+    }
+
+    public static class ServiceAndAppChannels
+    {
+        private static bool started;
+
+        /// <summary>Sets up the service's and the app's sides of the IPC channel in this process, once</summary>
+        public static ICommunicationService Service()
+        {
+            if (!started)
+            {
+                CommunicationHelper.SetUpServerSide<CommunicationService>();
+                CommunicationHelper.SetUpClientSide<RecordingNotifier>();
+                started = true;
+            }
+            return CommunicationHelper.CommunicationService;
+        }
+    }
+
+    public class ServiceTests : IDisposable
+    {
+        private const string TASKS_KEY = @"Software\Policies\Telsavex\Adom\Policies\Computer\DonwloadAndRun\Tasks";
+        private readonly string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+
+        public ServiceTests()
+        {
+            Directory.CreateDirectory(folder);
+            RecordingNotifier.Calls.Clear();
+        }
+
+        public void Dispose()
+        {
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(TASKS_KEY))
+            {
+                foreach (string name in key.GetValueNames())
+                {
+                    key.DeleteValue(name);
+                }
+            }
+            Directory.Delete(folder, true);
+        }
+
+        private static void DefineTask(string value)
+        {
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(TASKS_KEY))
+            {
+                key.SetValue(value.Substring(3, value.IndexOf(';') - 3), value);
+            }
+        }
+
+        [Fact]
+        public void DownloadRunAndDeleteOfATaskReachFinishedThroughTheChannel()
+        {
+            string script = Path.Combine(folder, "script.sh"), destination = Path.Combine(folder, "dl", "copy.sh");
+            File.WriteAllText(script, "echo all done\n");
+            DefineTask("Id=setup;DownloadLocation=" + new Uri(script).AbsoluteUri + ";DestinationLocation=" + destination +
+                ";FileToRun=/bin/sh;FileToRunArguments=" + destination + ";SuccessString=all done;SuccessReturnCode=0;Delete=true");
+
+            ICommunicationService service = ServiceAndAppChannels.Service();
+            Assert.True(service.Ping());
+            Assert.Contains(service.GetUserNotifiableDownloadAndRunTasksAndExecuteNonUserNotifiable(), t => t.Id == "setup");
+
+            Assert.Equal(DownloadAndRunTaskError.Success, service.ExecuteTaskDownload("setup"));
+            Assert.True(File.Exists(destination));
+            Assert.Equal(DownloadAndRunTaskError.Success, service.ExecuteTaskRun("setup"));
+            Assert.Equal(DownloadAndRunSubTaskStatus.Finished, RecordingNotifier.LastTask.Status.Run);
+            Assert.Equal(DownloadAndRunTaskError.Success, service.ExecuteTaskDelete("setup"));
+            Assert.False(File.Exists(destination));
+
+            Assert.Equal(new[] { "DownloadStarted", "DownloadComplete:NoError", "RunStarted", "RunComplete:NoError" }, RecordingNotifier.Calls);
+            Assert.DoesNotContain(service.GetUserNotifiableDownloadAndRunTasksAndExecuteNonUserNotifiable(), t => t.Id == "setup");
+            Assert.Equal(DownloadAndRunTaskError.TaskNotFound, service.ExecuteTaskRun("unknown"));
+        }
+
+        [Fact]
+        public void RunWithTheWrongExitCodeIsMappedAndStopsTheTask()
+        {
+            string kept = Path.Combine(folder, "kept.txt");
+            File.WriteAllText(kept, "");
+            DefineTask("Id=bad;DestinationLocation=" + kept + ";FileToRun=/bin/sh;FileToRunArguments=-c \"exit 3\";SuccessReturnCode=0;Delete=true");
+
+            var service = new CommunicationService();
+            service.GetUserNotifiableDownloadAndRunTasksAndExecuteNonUserNotifiable();
+            Assert.Equal(DownloadAndRunTaskError.ReturnCodeMismatch, service.ExecuteTaskRun("bad"));
+
+            bool result;
+            service.ExecuteTask("bad", out result);
+            Assert.False(result);
+            Assert.True(File.Exists(kept)); // the delete did not run after the failed run
+        }
+
+        [Fact]
+        public void ATaskPastItsDeadlineIsExecutedByTheListing()
+        {
+            string marker = Path.Combine(folder, "ran.txt");
+            DefineTask("Id=late;FileToRun=/bin/sh;FileToRunArguments=-c \"touch " + marker + "\";Deadline=01/01/2001 00:00:00");
+
+            var tasks = new CommunicationService().GetUserNotifiableDownloadAndRunTasksAndExecuteNonUserNotifiable();
+
+            Assert.True(File.Exists(marker));
+            Assert.DoesNotContain(tasks, t => t.Id == "late");
+        }
+
+        [Fact]
+        public void AGarbageActivationKeyIsRefusedAndTheStoredKeyKept()
+        {
+            SettingsManager.General.ActivationKey = "stored";
+            Assert.False(new CommunicationService().ChangeActivationKey("garbage"));
+            Assert.Equal("stored", SettingsManager.General.ActivationKey);
+        }
+    }
+}
