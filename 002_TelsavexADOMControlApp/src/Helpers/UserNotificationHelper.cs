@@ -49,7 +49,7 @@ namespace Telsavex.Adom.ControlApp.Helpers
         {
             if (SettingsManager.UserInterface.PasswordNeedsToBeChangedNotification.ShowMessageBox)
             {
-                Telsavex.ADOM.ControlApp.Helpers.Misc.ShowMessage(SettingsManager.UserInterface.PasswordNeedsToBeChangedNotification.MessageTitle, SettingsManager.UserInterface.PasswordNeedsToBeChangedNotification.MessageBody);
+                Telsavex.ADOM.ControlApp.Helpers.Misc.ShowMessage(SettingsManager.UserInterface.PasswordNeedsToBeChangedNotification.MessageBody, SettingsManager.UserInterface.PasswordNeedsToBeChangedNotification.MessageTitle);
             }
             else
             {

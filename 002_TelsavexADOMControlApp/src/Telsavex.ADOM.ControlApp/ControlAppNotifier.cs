@@ -6,7 +6,6 @@ using Telsavex.ADOM.Common;
 using Telsavex.ADOM.Common.Communication;
 using Telsavex.ADOM.Common.Communication.CommonTypes;
 using Telsavex.Adom.ControlApp.Controls;
-using Telsavex.Adom.ControlApp.Dialogs;
 using Telsavex.Adom.ControlApp.Helpers;
 using Telsavex.Adom.ControlApp.Settings;
 using Telsavex.ADOM.ControlApp.Helpers;

@@ -35,7 +35,7 @@ namespace Telsavex.ADOM.ControlApp
                     Application.EnableVisualStyles();
                     Application.SetCompatibleTextRenderingDefault(false);
                     CommunicationHelper.SetUpClientSide<ControlAppNotifier>();
-                    Adom.ControlApp.Helpers.UserNotificationHelper.MainForm = new MainForm(hideFormOnStartup: true);
+                    Adom.ControlApp.Helpers.UserNotificationHelper.MainForm = new MainForm(startMinimized: true);
                     Application.ApplicationExit += Application_ApplicationExit;
                     AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
                     Application.ThreadException += Application_ThreadException;

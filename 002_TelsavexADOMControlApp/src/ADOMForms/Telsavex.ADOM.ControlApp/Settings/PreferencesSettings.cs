@@ -14,7 +14,7 @@ namespace Telsavex.Adom.ControlApp.Settings
 
         public PreferencesSettings()
         {
-            PREFERENCES_FILE_PATH = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\Adom\AdomSettings.xml";
+            PREFERENCES_FILE_PATH = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Adom", PREFERENCES_FILE_NAME);
 
             if (File.Exists(PREFERENCES_FILE_PATH))
             {

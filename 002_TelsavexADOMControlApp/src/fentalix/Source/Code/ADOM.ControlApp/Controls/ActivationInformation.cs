@@ -2,11 +2,9 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-using Telsavex.Adom.ControlApp.Model;
 
 using Telsavex.ADOM.Common.Helpers.Security;
 using Telsavex.Adom.ControlApp.Helpers;
-using Telsavex.ADOM.Common.Helpers.ActiveDirectory;
 
 namespace Telsavex.Adom.ControlApp.Controls
 {
