@@ -10,8 +10,11 @@ T=$(mktemp -d)
 export MONO_REGISTRY_PATH=$T/registry HOME=$T/home TMPDIR=$T/tmp
 mkdir -p "$MONO_REGISTRY_PATH" "$HOME" "$TMPDIR"
 
+bash "$ROOT/stubs/directory.sh" start "$T/dc" >"$T/directory.log" 2>&1 || { cat "$T/directory.log"; echo "the test directory did not start"; }
+
 mono "$RUNNER" "$ROOT/tests/Telsavex.Adom.Tests/bin/Debug/net48/Telsavex.Adom.Tests.dll" -xml "$T/results.xml" -noshadow
 status=$?
+bash "$ROOT/stubs/directory.sh" stop "$T/dc"
 
 if [ -f "$T/results.xml" ]; then
   a=$(grep -o '<assembly [^>]*>' "$T/results.xml" | head -1)

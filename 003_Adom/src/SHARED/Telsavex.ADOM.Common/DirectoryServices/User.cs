@@ -30,7 +30,7 @@ namespace Telsavex.ADOM.Common.DirectoryServices
             {
                 if (!userAccountControl.HasValue)
                 {
-                    this.userAccountControl = (int)AdHelper.GetUserAttribute(UserAttributes.userAccountControl, userName, userDomain)[0];
+                    this.userAccountControl = Convert.ToInt32(AdHelper.GetUserAttribute(UserAttributes.userAccountControl, userName, userDomain)[0]);
                 }
 
                 return (this.userAccountControl & ADS_UF_DONT_EXPIRE_PASSWD) == ADS_UF_DONT_EXPIRE_PASSWD;
@@ -43,7 +43,7 @@ namespace Telsavex.ADOM.Common.DirectoryServices
             {
                 if (!userAccountControl.HasValue)
                 {
-                    this.userAccountControl = (int)AdHelper.GetUserAttribute(UserAttributes.userAccountControl, userName, userDomain)[0];
+                    this.userAccountControl = Convert.ToInt32(AdHelper.GetUserAttribute(UserAttributes.userAccountControl, userName, userDomain)[0]);
                 }
 
                 return (this.userAccountControl & 0x0002) == 0x0002;
@@ -57,7 +57,7 @@ namespace Telsavex.ADOM.Common.DirectoryServices
                 if (logonScript == null)
                 {
                     ResultPropertyValueCollection resultProperty = AdHelper.GetUserAttribute(UserAttributes.scriptPath, userName, userDomain);
-                    if (resultProperty.Count > 0)
+                    if (resultProperty != null && resultProperty.Count > 0)
                         this.logonScript = (string)resultProperty[0];
                 }
 

@@ -274,7 +274,8 @@ namespace Telsavex.ADOM.Common.Helpers
             {
                 using (DirectoryEntry rootDse = new DirectoryEntry(string.Format("LDAP://{0}/rootDSE", domainName)))
                 {
-                    return new DirectoryEntry("LDAP://" + rootDse.Properties["defaultNamingContext"][0]);
+                    string boundName = rootDse.Name; // binds the entry: Mono's LDAP client reads no property before that
+                    return new DirectoryEntry("LDAP://" + domainName + "/" + rootDse.Properties["defaultNamingContext"][0]);
                 }
             }
         }
@@ -292,7 +293,8 @@ namespace Telsavex.ADOM.Common.Helpers
             {
                 using (DirectoryEntry rootDse = new DirectoryEntry(string.Format("LDAP://{0}/rootDSE", domainName)))
                 {
-                    return new DirectoryEntry("LDAP://" + rootDse.Properties["configurationNamingContext"][0]);
+                    string boundName = rootDse.Name; // binds the entry: Mono's LDAP client reads no property before that
+                    return new DirectoryEntry("LDAP://" + domainName + "/" + rootDse.Properties["configurationNamingContext"][0]);
                 }
             }
         }
@@ -413,7 +415,7 @@ namespace Telsavex.ADOM.Common.Helpers
         #region GetUserGroups
         public static List<string> GetUserGroups(string userName, string domain)
         {
-            ResultPropertyValueCollection membershipCollection = GetUserAttribute(GROUP_MEMBERSHIP_ATTRIUTE_NAME, userName, domain);
+            ResultPropertyValueCollection membershipCollection = GetUserAttribute("memberOf", userName, domain);
             List<string> result = new List<string>(membershipCollection.Count);
             foreach (string membershipEntry in membershipCollection)
             {
