@@ -228,7 +228,7 @@ namespace Telsavex.Adom.ControlApp.Controls
                 animatedIcon.SelectActiveFrame(
                     System.Drawing.Imaging.FrameDimension.Time, frameNum);
                 precachedIcons[frameNum] = Icon.FromHandle(
-                    ((Bitmap)animatedIcon).GetHicon());
+                    new Bitmap(animatedIcon).GetHicon()); // a 32 bpp copy: an icon made from an indexed GIF frame can't be drawn under Mono
             }
 
             return precachedIcons[frameNum];
