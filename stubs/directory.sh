@@ -9,6 +9,7 @@ A="-s $DIR/etc/smb.conf -H ldap://127.0.0.1 -U Administrator --password=$PASS"
 
 if [ "$CMD" = stop ]; then
   [ -f "$DIR/samba.pid" ] && kill "$(cat "$DIR/samba.pid")" 2>/dev/null || true
+  for i in $(seq 1 20); do pgrep -f "samba -s $DIR/" >/dev/null || break; sleep 0.5; done
   exit 0
 fi
 

@@ -340,6 +340,11 @@ namespace Telsavex.Adom.ControlApp
         #region Public Methods
         public void ShowMessage(ToolTipMessage message)
         {
+            if (InvokeRequired)
+            {
+                BeginInvoke(new Action<ToolTipMessage>(ShowMessage), message);
+                return;
+            }
             trayIcon.ShowMessage(message);
         }
         public void StartLoadingAnimation()

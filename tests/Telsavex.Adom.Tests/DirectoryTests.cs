@@ -1,4 +1,5 @@
 using System;
+using Telsavex.Adom.Service.Commands;
 using Telsavex.Adom.Service.Communication;
 using Telsavex.ADOM.Common.Communication.CommonTypes;
 using Xunit;
@@ -38,6 +39,21 @@ namespace Telsavex.Adom.Tests
             var service = new CommunicationService();
             Assert.Equal(ResultInformation.Failure, service.GetUserPasswordExpirationTime("nobody", DOMAIN).AdditionalInformation);
             Assert.Equal(ResultInformation.Failure, service.GetUserAccountExpirationTime("nobody", DOMAIN).AdditionalInformation);
+        }
+
+        [Fact]
+        public void ADisabledUserThatMustChangeThePasswordIsToldThroughTheChannel()
+        {
+            RecordingNotifier.Calls.Clear();
+            ServiceAndAppChannels.Service().InitGlobalData("alice", DOMAIN);
+            CommandsHelper.UserAccountDisabledFeature();
+            CommandsHelper.UserNeedsToChangePasswordFeature();
+            Assert.Empty(RecordingNotifier.Calls);
+
+            ServiceAndAppChannels.Service().InitGlobalData("carol", DOMAIN);
+            CommandsHelper.UserAccountDisabledFeature();
+            CommandsHelper.UserNeedsToChangePasswordFeature();
+            Assert.Equal(new[] { "AccountDisabled:carol", "MustChangePassword:carol" }, RecordingNotifier.Calls);
         }
     }
 }
