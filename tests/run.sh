@@ -10,11 +10,16 @@ T=$(mktemp -d)
 export MONO_REGISTRY_PATH=$T/registry HOME=$T/home TMPDIR=$T/tmp
 mkdir -p "$MONO_REGISTRY_PATH" "$HOME" "$TMPDIR"
 
+Xvfb :97 -screen 0 1024x768x24 >/dev/null 2>&1 &
+XVFB=$!
+export DISPLAY=:97
+
 bash "$ROOT/stubs/directory.sh" start "$T/dc" >"$T/directory.log" 2>&1 || { cat "$T/directory.log"; echo "the test directory did not start"; }
 
 mono "$RUNNER" "$ROOT/tests/Telsavex.Adom.Tests/bin/Debug/net48/Telsavex.Adom.Tests.dll" -xml "$T/results.xml" -noshadow
 status=$?
 bash "$ROOT/stubs/directory.sh" stop "$T/dc"
+kill $XVFB
 
 if [ -f "$T/results.xml" ]; then
   a=$(grep -o '<assembly [^>]*>' "$T/results.xml" | head -1)

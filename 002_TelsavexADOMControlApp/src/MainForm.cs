@@ -349,10 +349,20 @@ namespace Telsavex.Adom.ControlApp
         }
         public void StartLoadingAnimation()
         {
+            if (InvokeRequired)
+            {
+                BeginInvoke(new MethodInvoker(StartLoadingAnimation));
+                return;
+            }
             trayIcon.StartLoadingAnimation();
         }
         public void StopLoadingAnimation()
         {
+            if (InvokeRequired)
+            {
+                BeginInvoke(new MethodInvoker(StopLoadingAnimation));
+                return;
+            }
             trayIcon.StopLoadingAnimation(false);
         }
         #endregion Public Methods

@@ -1,6 +1,9 @@
 using System;
+using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.Win32;
+using Telsavex.Adom.CommonTypes.DownloadAndRun;
+using Telsavex.Adom.ControlApp;
 using Telsavex.Adom.ControlApp.Controls;
 using Telsavex.Adom.ControlApp.Helpers;
 using Telsavex.Adom.ControlApp.Settings;
@@ -41,6 +44,30 @@ namespace Telsavex.Adom.Tests
 
             Cache.Instance.UserPasswordExpirationTime = new QueryResult<PasswordExpiryInformation>(); // a failed answer does not replace a good one
             Assert.Equal(ResultInformation.Cached, Cache.Instance.UserPasswordExpirationTime.AdditionalInformation);
+        }
+
+        [Fact]
+        public void TaskNotificationsFollowThePreferencesAndWaitForTheAnimation()
+        {
+            SetSetting(@"User Interface\Download And Run", "NotifyRunStarted", "false");
+            SetSetting(@"User Interface\Download And Run", "NotifyRunFinished", "false");
+            UserNotificationHelper.MainForm = new MainForm(startMinimized: true);
+            var trayIcon = (LoadingAnimationTrayIcon)typeof(MainForm).GetField("trayIcon", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(UserNotificationHelper.MainForm);
+            var notifier = new ControlAppNotifier();
+            var task = new DownloadAndRunTaskInfo(DownloadAndRunTask.Parse("Id=quiet;FileToRun=/bin/true"));
+
+            notifier.NotifyTaskRunStarted(task);
+            Assert.False(trayIcon.IsCurrentlyAnimating);
+            notifier.NotifyTaskRunComplete(task, DownloadAndRunTaskError.Success);
+            Assert.Null(trayIcon.Tag);
+
+            SetSetting(@"User Interface\Download And Run", "NotifyRunStarted", "true");
+            notifier.NotifyTaskRunStarted(task);
+            Assert.True(trayIcon.IsCurrentlyAnimating);
+            Assert.Null(trayIcon.Tag); // the message waits until the animation stops
+            notifier.NotifyTaskRunComplete(task, DownloadAndRunTaskError.Success);
+            Assert.False(trayIcon.IsCurrentlyAnimating);
+            Assert.Equal("Task with ID quiet began execution..", ((ToolTipMessage)trayIcon.Tag).message);
         }
 
         [Fact]

@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Microsoft.Win32;
+using Telsavex.Adom.CommonTypes.DownloadAndRun;
+using Telsavex.Adom.Service.Commands.DownloadAndRun;
 using Telsavex.Adom.Service.Communication;
 using Telsavex.ADOM.Common;
 using Telsavex.ADOM.Common.Communication;
@@ -133,6 +136,29 @@ namespace Telsavex.Adom.Tests
 
             Assert.True(File.Exists(marker));
             Assert.DoesNotContain(tasks, t => t.Id == "late");
+        }
+
+        [Fact]
+        public void GetTasksToRunDropsRemovedTasksAndSetsAsideFinishedAndLateOnes()
+        {
+            DefineTask("Id=new;FileToRun=/bin/true");
+            DefineTask("Id=done;FileToRun=/bin/true");
+            DefineTask("Id=late;FileToRun=/bin/true;Deadline=01/01/2001 00:00:00");
+            var done = new DownloadAndRunTaskInfo(DownloadAndRunTask.Parse("Id=done;FileToRun=/bin/true"));
+            done.Status.Run = DownloadAndRunSubTaskStatus.Finished;
+            var inProgress = new Dictionary<string, DownloadAndRunTaskInfo>
+            {
+                { "done", done },
+                { "gone", new DownloadAndRunTaskInfo(DownloadAndRunTask.Parse("Id=gone;FileToRun=/bin/true")) },
+            };
+
+            List<DownloadAndRunTaskInfo> toRun, noLongerExist, late;
+            Assert.True(DownloadAndRunTaskHelper.GetTasksToRun(ref inProgress, out toRun, out noLongerExist, out late));
+
+            Assert.Equal(new[] { "new" }, toRun.Select(t => t.Id));
+            Assert.Equal(new[] { "gone" }, noLongerExist.Select(t => t.Id));
+            Assert.Equal(new[] { "late" }, late.Select(t => t.Id));
+            Assert.Equal(new[] { "done", "late", "new" }, inProgress.Keys.OrderBy(k => k));
         }
 
         [Fact]

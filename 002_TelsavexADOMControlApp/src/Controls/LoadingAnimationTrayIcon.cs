@@ -52,6 +52,10 @@ namespace Telsavex.Adom.ControlApp.Controls
 
         void MessageQueueAnimatedTrayIcon_BalloonTipClosed(object sender, EventArgs e)
         {
+            if (this.isShowingBalloon)
+            {
+                return; // the previous balloon closes because the next one is being shown
+            }
             this.IsCurrentlyDisplayingMessage = false;
             NotifyIcon notifyIcon = (NotifyIcon)sender;
             notifyIcon.Tag = null;
@@ -112,7 +116,9 @@ namespace Telsavex.Adom.ControlApp.Controls
             {
                 ToolTipMessage toolTipMessage = this.ToolTipMessages.Dequeue();
                 this.Tag = toolTipMessage;
+                this.isShowingBalloon = true;
                 this.ShowBalloonTip(this.MessageTimeOut, toolTipMessage.title, toolTipMessage.message, toolTipMessage.icon);
+                this.isShowingBalloon = false;
                 this.IsCurrentlyDisplayingMessage = true;
                 this.messageTimeoutTimer.Stop();
                 this.messageTimeoutTimer.Start();
@@ -201,6 +207,7 @@ namespace Telsavex.Adom.ControlApp.Controls
         private int messageTimeOut = 10000;
         
         private bool isCurrentlyDisplayingMessage = false;
+        private bool isShowingBalloon;
 
         private Queue<ToolTipMessage> toolTipMessages =  new Queue<ToolTipMessage>(4);
 
