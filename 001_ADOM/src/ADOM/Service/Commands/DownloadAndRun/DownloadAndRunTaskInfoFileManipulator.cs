@@ -56,6 +56,7 @@ namespace Telsavex.Adom.Service.Commands.DownloadAndRun
                 if (existing.Attributes["Id"] != null && existing.Attributes["Id"].Value == taskInfo.Id)
                 {
                     rootNode.RemoveChild(existing);
+                    break; // ids are unique: this method keeps one node per task
                 }
             }
 
