@@ -21,6 +21,8 @@ namespace Telsavex.Adom.Service
         private System.Timers.Timer timer;
         private int tickRunning;
         private DateTime? lastGroupPolicyUpdate;
+        private bool? userDomainInReach;
+        private static DateTime? lastRestartNotification; // set once a rejoin or a rename requires a restart: the rejoin then waits for it
 
         public AdomService()
         {
@@ -111,13 +113,19 @@ namespace Telsavex.Adom.Service
                     CommandsHelper.GroupPolicyUpdate,
                     delegate(DateTime now) { lastGroupPolicyUpdate = now; });
 
-                RunFeature("Domain rejoin", !string.IsNullOrEmpty(SettingsManager.General.Domain) && !AdminCredentialsStash.IsEmpty(), null, TimeSpan.Zero, RejoinDomainAndRollbackHostName, null);
+                RunFeature("Domain rejoin", !lastRestartNotification.HasValue && !string.IsNullOrEmpty(SettingsManager.General.Domain) && !AdminCredentialsStash.IsEmpty(), null, TimeSpan.Zero, RejoinDomainAndRollbackHostName, null);
+
+                RunFeature("Restart notification", lastRestartNotification.HasValue, lastRestartNotification, TimeSpan.FromMilliseconds(SettingsManager.Timing.RestartNotificationInterval),
+                    delegate { Notify(delegate(Notifier notifier) { notifier.RestartRequiredNotification(); }); return true; },
+                    delegate(DateTime now) { lastRestartNotification = now; });
 
                 RunFeature("Download and run", SettingsManager.DonwloadAndRun.Enabled, null, TimeSpan.Zero,
                     delegate { CommandsHelper.DownloadAndRun(); return true; }, null);
 
                 RunFeature("User account features", GlobalData.UserDataInitialized, null, TimeSpan.Zero,
                     delegate { CommandsHelper.UserAccountDisabledFeature(); CommandsHelper.UserNeedsToChangePasswordFeature(); return true; }, null);
+
+                RunFeature("Back in user domain", GlobalData.UserDataInitialized, null, TimeSpan.Zero, NotifyIfBackInUserDomain, null);
             }
             finally
             {
@@ -214,9 +222,23 @@ namespace Telsavex.Adom.Service
 
             if (restartRequired)
             {
-                Notify(delegate(Notifier notifier) { notifier.RestartRequiredNotification(); });
+                lastRestartNotification = DateTime.MinValue; // the restart notification is sent on this tick
             }
             return result;
+        }
+
+        /// <summary>
+        /// Tells the app when the user's domain comes back in reach; not on the first answer, the app checks on its own when it starts
+        /// </summary>
+        private bool NotifyIfBackInUserDomain()
+        {
+            bool inReach = NetworkHelper.IsDomainInReach(GlobalData.UserDomain);
+            if (inReach && userDomainInReach == false)
+            {
+                Notify(delegate(Notifier notifier) { notifier.BackInUserDomainNotification(); });
+            }
+            userDomainInReach = inReach;
+            return true;
         }
 
         private static void Notify(Action<Notifier> notification)
