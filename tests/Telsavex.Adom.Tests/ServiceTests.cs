@@ -28,9 +28,9 @@ namespace Telsavex.Adom.Tests
         public override void UserAccountExpirePeriodExtended(TimeSpan extentionPeriod) { Record("AccountExtended", null); }
         public override void MachineUnlocked() { Record("MachineUnlocked", null); }
         public override void SuspendedStateChanged(bool suspend) { Record("Suspended", null); }
-        public override void NotifyTaskDownloadComplete(DownloadAndRunTaskInfo task, DownloadAndRunTaskError status) { Record("DownloadComplete:" + status, task); }
+        public override void NotifyTaskDownloadComplete(DownloadAndRunTaskInfo task, DownloadAndRunTaskError status) { Record("DownloadComplete:" + (int)status, task); }
         public override void NotifyTaskDownloadStarted(DownloadAndRunTaskInfo task) { Record("DownloadStarted", task); }
-        public override void NotifyTaskRunComplete(DownloadAndRunTaskInfo task, DownloadAndRunTaskError status) { Record("RunComplete:" + status, task); }
+        public override void NotifyTaskRunComplete(DownloadAndRunTaskInfo task, DownloadAndRunTaskError status) { Record("RunComplete:" + (int)status, task); }
         public override void NotifyTaskRunStarted(DownloadAndRunTaskInfo task) { Record("RunStarted", task); }
         public override void GroupPolicyRefreshed() { Record("GroupPolicyRefreshed", null); }
         public override void NotifyUserAccountDisabled(string userName, string userDomain) { Record("AccountDisabled:" + userName, null); }
@@ -104,7 +104,8 @@ namespace Telsavex.Adom.Tests
             Assert.Equal(DownloadAndRunTaskError.Success, service.ExecuteTaskDelete("setup"));
             Assert.False(File.Exists(destination));
 
-            Assert.Equal(new[] { "DownloadStarted", "DownloadComplete:NoError", "RunStarted", "RunComplete:NoError" }, RecordingNotifier.Calls);
+            int success = (int)DownloadAndRunTaskError.Success;
+            Assert.Equal(new[] { "DownloadStarted", "DownloadComplete:" + success, "RunStarted", "RunComplete:" + success }, RecordingNotifier.Calls);
             Assert.DoesNotContain(service.GetUserNotifiableDownloadAndRunTasksAndExecuteNonUserNotifiable(), t => t.Id == "setup");
             Assert.Equal(DownloadAndRunTaskError.TaskNotFound, service.ExecuteTaskRun("unknown"));
         }

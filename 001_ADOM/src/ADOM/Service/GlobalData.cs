@@ -5,9 +5,27 @@ namespace Telsavex.Adom.Service
     /// </summary>
     public static class GlobalData
     {
-        public static string UserName { get; set; }
-        public static string UserDomain { get; set; }
-        public static bool CurrentUserAccountEnabled { get; set; } = true;
+        private static string userName;
+        private static string userDomain;
+        private static bool currentUserAccountEnabled = true;
+
+        public static string UserName
+        {
+            get { return userName; }
+            set { userName = value; }
+        }
+
+        public static string UserDomain
+        {
+            get { return userDomain; }
+            set { userDomain = value; }
+        }
+
+        public static bool CurrentUserAccountEnabled
+        {
+            get { return currentUserAccountEnabled; }
+            set { currentUserAccountEnabled = value; }
+        }
 
         public static bool UserDataInitialized
         {

@@ -40,17 +40,7 @@ namespace Telsavex.ADOM.ControlApp.Helpers
         {
             if (ShowMessageBox(text, "Restart required", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
             {
-                try
-                {
-                    if (!WinApiHelper.ExitWindows(WinApiHelper.WindowsExitAction.EWX_REBOOT))
-                    {
-                        LogHelper.LogWarning("The restart was refused by the system");
-                    }
-                }
-                catch (Exception ex)
-                {
-                    LogHelper.LogError(ex, "The restart failed");
-                }
+                WinApiHelper.ExitWindows(WinApiHelper.WindowsExitAction.EWX_REBOOT);
             }
         }
 

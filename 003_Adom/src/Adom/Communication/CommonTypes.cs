@@ -44,13 +44,19 @@ namespace Telsavex.ADOM.Common.Communication.CommonTypes
         TaskCannotBeFound,
 
         Success = NoError,
-        DownloadProblem = DownloadFailed, DownloadError = DownloadFailed,
-        TimeOut = RunTimeOut, ExecutionTimedOut = RunTimeOut,
-        SuccessStringMissing = SuccessStringNotFound, ExecutionExpectedOutputNotReached = SuccessStringNotFound,
-        ReturnCodeMismatch = ReturnCodeInvalid, ExecutionIncorrectExitCode = ReturnCodeInvalid,
+        DownloadProblem = DownloadFailed,
+        DownloadError = DownloadFailed,
+        TimeOut = RunTimeOut,
+        ExecutionTimedOut = RunTimeOut,
+        SuccessStringMissing = SuccessStringNotFound,
+        ExecutionExpectedOutputNotReached = SuccessStringNotFound,
+        ReturnCodeMismatch = ReturnCodeInvalid,
+        ExecutionIncorrectExitCode = ReturnCodeInvalid,
         AdministrativeLoginFailed = FailedToLogIn,
-        RunError = FailedExecute, ExecutionFailed = FailedExecute,
-        CouldNotDeleteFile = FileDeleteFailed, DeletionError = FileDeleteFailed,
+        RunError = FailedExecute,
+        ExecutionFailed = FailedExecute,
+        CouldNotDeleteFile = FileDeleteFailed,
+        DeletionError = FileDeleteFailed,
         TaskNotFound = TaskCannotBeFound
     }
 
@@ -77,9 +83,12 @@ namespace Telsavex.ADOM.Common.Communication.CommonTypes
         NeverExpires = 2,
         HaveToBeChanged = 4,
 
-        Value = NormalExpire, AlreadyExpired = NormalExpire,
-        PasswordNeverExpires = NeverExpires, NeverExpire = NeverExpires,
-        MustChangePassword = HaveToBeChanged, MustChangeOnNextLogon = HaveToBeChanged
+        Value = NormalExpire,
+        AlreadyExpired = NormalExpire,
+        PasswordNeverExpires = NeverExpires,
+        NeverExpire = NeverExpires,
+        MustChangePassword = HaveToBeChanged,
+        MustChangeOnNextLogon = HaveToBeChanged
     }
 
     #endregion

@@ -143,7 +143,7 @@ namespace Telsavex.Adom.Service.Communication
             {
                 Dictionary<string, DownloadAndRunTaskInfo> tasksInProgress = DownloadAndRunTaskHelper.GetAllTasksInProgressDictionary();
                 DownloadAndRunTaskInfo task;
-                if (taskID == null || !tasksInProgress.TryGetValue(taskID, out task))
+                if (!tasksInProgress.TryGetValue(taskID, out task))
                 {
                     return DownloadAndRunTaskError.TaskNotFound;
                 }

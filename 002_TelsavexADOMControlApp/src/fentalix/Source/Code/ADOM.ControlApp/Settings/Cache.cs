@@ -48,13 +48,13 @@ namespace Telsavex.Adom.ControlApp.Settings
         public QueryResult<PasswordPolicyInformation> GetPasswordPolicy(string domain)
         {
             QueryResult<PasswordPolicyInformation> result;
-            return domain != null && passwordPolicies.TryGetValue(domain, out result) ? result : new QueryResult<PasswordPolicyInformation>();
+            return passwordPolicies.TryGetValue(domain, out result) ? result : new QueryResult<PasswordPolicyInformation>();
         }
 
         public void SetPasswordPolicy(string domain, QueryResult<PasswordPolicyInformation> policy)
         {
             QueryResult<PasswordPolicyInformation> stored = null;
-            if (domain != null && Store(ref stored, policy))
+            if (Store(ref stored, policy))
             {
                 passwordPolicies[domain] = stored;
             }
@@ -83,7 +83,7 @@ namespace Telsavex.Adom.ControlApp.Settings
         /// </summary>
         private static bool Store<T>(ref QueryResult<T> field, QueryResult<T> value)
         {
-            if (value == null || value.AdditionalInformation != ResultInformation.Valid)
+            if (value.AdditionalInformation != ResultInformation.Valid)
             {
                 return false;
             }

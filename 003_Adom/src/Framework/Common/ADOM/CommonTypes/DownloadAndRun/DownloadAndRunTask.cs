@@ -16,21 +16,105 @@ namespace Telsavex.Adom.CommonTypes.DownloadAndRun
         private const char PAIRS_SEPARATOR = ';';
         private const char KEY_VALUE_SEPARATOR = '=';
 
-        public string Id { get; set; }
-        public string DownloadLocation { get; set; }
-        public string DestinationLocation { get; set; }
-        public string FileToRun { get; set; }
-        public string FileToRunArguments { get; set; }
+        private string id;
+        private string downloadLocation;
+        private string destinationLocation;
+        private string fileToRun;
+        private string fileToRunArguments;
+        private int runTimeOut = 120000;
+        private string successString;
+        private int successReturnCode;
+        private string emailForResults;
+        private bool reboot;
+        private bool delete;
+        private DateTime? downloadTime;
+        private DateTime? runTime;
+        private DateTime? deadline;
+
+        public string Id
+        {
+            get { return id; }
+            set { id = value; }
+        }
+
+        public string DownloadLocation
+        {
+            get { return downloadLocation; }
+            set { downloadLocation = value; }
+        }
+
+        public string DestinationLocation
+        {
+            get { return destinationLocation; }
+            set { destinationLocation = value; }
+        }
+
+        public string FileToRun
+        {
+            get { return fileToRun; }
+            set { fileToRun = value; }
+        }
+
+        public string FileToRunArguments
+        {
+            get { return fileToRunArguments; }
+            set { fileToRunArguments = value; }
+        }
+
         /// <summary>milliseconds to wait for the run to end</summary>
-        public int RunTimeOut { get; set; } = 120000;
-        public string SuccessString { get; set; }
-        public int SuccessReturnCode { get; set; }
-        public string EmailForResults { get; set; }
-        public bool Reboot { get; set; }
-        public bool Delete { get; set; }
-        public DateTime? DownloadTime { get; set; }
-        public DateTime? RunTime { get; set; }
-        public DateTime? Deadline { get; set; }
+        public int RunTimeOut
+        {
+            get { return runTimeOut; }
+            set { runTimeOut = value; }
+        }
+
+        public string SuccessString
+        {
+            get { return successString; }
+            set { successString = value; }
+        }
+
+        public int SuccessReturnCode
+        {
+            get { return successReturnCode; }
+            set { successReturnCode = value; }
+        }
+
+        public string EmailForResults
+        {
+            get { return emailForResults; }
+            set { emailForResults = value; }
+        }
+
+        public bool Reboot
+        {
+            get { return reboot; }
+            set { reboot = value; }
+        }
+
+        public bool Delete
+        {
+            get { return delete; }
+            set { delete = value; }
+        }
+
+        public DateTime? DownloadTime
+        {
+            get { return downloadTime; }
+            set { downloadTime = value; }
+        }
+
+        public DateTime? RunTime
+        {
+            get { return runTime; }
+            set { runTime = value; }
+        }
+
+        public DateTime? Deadline
+        {
+            get { return deadline; }
+            set { deadline = value; }
+        }
 
         public bool DownloadEnabled { get { return !string.IsNullOrEmpty(DownloadLocation); } }
         public bool RunEnabled { get { return !string.IsNullOrEmpty(FileToRun); } }
