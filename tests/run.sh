@@ -16,7 +16,8 @@ export DISPLAY=:97
 
 bash "$ROOT/stubs/directory.sh" start "$T/dc" >"$T/directory.log" 2>&1 || { cat "$T/directory.log"; echo "the test directory did not start"; }
 
-mono "$RUNNER" "$ROOT/tests/Telsavex.Adom.Tests/bin/Debug/net48/Telsavex.Adom.Tests.dll" -xml "$T/results.xml" -noshadow
+# the tests run as the domain user alice (Environment.UserName comes from USER)
+USER=alice mono "$RUNNER" "$ROOT/tests/Telsavex.Adom.Tests/bin/Debug/net48/Telsavex.Adom.Tests.dll" -xml "$T/results.xml" -noshadow
 status=$?
 bash "$ROOT/stubs/directory.sh" stop "$T/dc"
 kill $XVFB

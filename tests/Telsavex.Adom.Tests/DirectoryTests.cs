@@ -2,6 +2,7 @@ using System;
 using Telsavex.Adom.Service.Commands;
 using Telsavex.Adom.Service.Communication;
 using Telsavex.ADOM.Common.Communication.CommonTypes;
+using Telsavex.ADOM.Common.Helpers;
 using Xunit;
 
 namespace Telsavex.Adom.Tests
@@ -39,6 +40,12 @@ namespace Telsavex.Adom.Tests
             var service = new CommunicationService();
             Assert.Equal(ResultInformation.Failure, service.GetUserPasswordExpirationTime("nobody", DOMAIN).AdditionalInformation);
             Assert.Equal(ResultInformation.Failure, service.GetUserAccountExpirationTime("nobody", DOMAIN).AdditionalInformation);
+        }
+
+        [Fact]
+        public void ThePasswordOfAUserTheDirectoryDoesNotHaveIsNotChanged()
+        {
+            Assert.Equal(ChangePasswordError.InvalidUserName, AdHelper.ChangePassword(new Credentials("nobody", "0ld!Passw", DOMAIN), "N3w!Passw0rd"));
         }
 
         [Fact]

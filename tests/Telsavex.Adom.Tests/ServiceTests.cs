@@ -1,9 +1,16 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net.Sockets;
+using System.Threading;
+using System.Windows.Forms;
 using Microsoft.Win32;
 using Telsavex.Adom.CommonTypes.DownloadAndRun;
+using Telsavex.Adom.ControlApp;
+using Telsavex.Adom.ControlApp.Forms;
+using Telsavex.Adom.ControlApp.Helpers;
 using Telsavex.Adom.Service.Commands.DownloadAndRun;
 using Telsavex.Adom.Service.Communication;
 using Telsavex.ADOM.Common;
@@ -56,7 +63,8 @@ namespace Telsavex.Adom.Tests
 
     public class ServiceTests : IDisposable
     {
-        private const string TASKS_KEY = @"Software\Policies\Telsavex\Adom\Policies\Computer\DonwloadAndRun\Tasks";
+        private const string DOWNLOAD_AND_RUN_KEY = @"Software\Policies\Telsavex\Adom\Policies\Computer\DonwloadAndRun";
+        private const string TASKS_KEY = DOWNLOAD_AND_RUN_KEY + @"\Tasks";
         private readonly string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
 
         public ServiceTests()
@@ -67,6 +75,8 @@ namespace Telsavex.Adom.Tests
 
         public void Dispose()
         {
+            SetPolicy("", "Enabled", "false");
+            SetPolicy(@"\Email", "SmtpServer", "");
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(TASKS_KEY))
             {
                 foreach (string name in key.GetValueNames())
@@ -75,6 +85,14 @@ namespace Telsavex.Adom.Tests
                 }
             }
             Directory.Delete(folder, true);
+        }
+
+        private static void SetPolicy(string subKey, string name, string value)
+        {
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(DOWNLOAD_AND_RUN_KEY + subKey))
+            {
+                key.SetValue(name, value);
+            }
         }
 
         private static void DefineTask(string value)
@@ -160,6 +178,64 @@ namespace Telsavex.Adom.Tests
             Assert.Equal(new[] { "gone" }, noLongerExist.Select(t => t.Id));
             Assert.Equal(new[] { "late" }, late.Select(t => t.Id));
             Assert.Equal(new[] { "done", "late", "new" }, inProgress.Keys.OrderBy(k => k));
+        }
+
+        [Fact]
+        public void ARunWithoutTheSuccessStringIsMailedAndALongRunTimesOut()
+        {
+            SetPolicy(@"\Email", "SmtpServer", "127.0.0.1"); // the port is the test config's (App.config)
+            DefineTask("Id=mailed;FileToRun=/bin/echo;FileToRunArguments=something else;SuccessString=installed;EmailForResults=it@adom.test");
+            DefineTask("Id=slow;FileToRun=/bin/sleep;FileToRunArguments=2;RunTimeOut=300");
+            var service = new CommunicationService();
+            service.GetUserNotifiableDownloadAndRunTasksAndExecuteNonUserNotifiable();
+
+            string stub = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../stubs/mailserver.sh");
+            using (Process receiver = Process.Start(new ProcessStartInfo("bash", stub + " 127.0.0.1:2525") { UseShellExecute = false, RedirectStandardOutput = true }))
+            {
+                for (int i = 0; i < 50; i++)
+                {
+                    try { new TcpClient("127.0.0.1", 2525).Close(); break; } catch (SocketException) { Thread.Sleep(100); }
+                }
+                Assert.Equal(DownloadAndRunTaskError.SuccessStringMissing, service.ExecuteTaskRun("mailed"));
+                receiver.Kill();
+                string mail = receiver.StandardOutput.ReadToEnd();
+                Assert.Contains("To: it@adom.test", mail);
+                Assert.Contains("something else", mail);
+            }
+
+            Assert.Equal(DownloadAndRunTaskError.TimeOut, service.ExecuteTaskRun("slow"));
+        }
+
+        [Fact]
+        public void TheTasksManagerListsTheTasksTheServiceHasForTheUser()
+        {
+            ServiceAndAppChannels.Service();
+            DefineTask("Id=listed;FileToRun=/bin/true");
+            using (var form = new DownloadAndRunTasksManagerForm())
+            {
+                form.Show();
+                var list = ControlAppTests.Field<ListBox>(form, "listTasks");
+                Assert.Contains("listed", list.Items.Cast<object>().Select(list.GetItemText));
+            }
+        }
+
+        [Fact]
+        public void AGroupPolicyRefreshTellsTheUserOfTasksToRun()
+        {
+            ServiceAndAppChannels.Service();
+            SetPolicy("", "Enabled", "true");
+            SetPolicy("", "NotifyUser", "true");
+            var notifier = new ControlAppNotifier();
+
+            using (MainForm form = UserNotificationHelper.MainForm = new MainForm(startMinimized: true))
+            {
+                notifier.GroupPolicyRefreshed();
+                Assert.Empty(ControlAppTests.Balloons(form));
+
+                DefineTask("Id=fresh;FileToRun=/bin/true");
+                notifier.GroupPolicyRefreshed();
+                Assert.Equal("New tasks", Assert.Single(ControlAppTests.Balloons(form)).title);
+            }
         }
 
         [Fact]
