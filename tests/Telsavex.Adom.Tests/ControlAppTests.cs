@@ -20,7 +20,7 @@ namespace Telsavex.Adom.Tests
     {
         private const string EXPIRATION = @"User Interface\Expiration Notification";
 
-        internal static void SetSetting(string group, string name, string value)
+        private static void SetSetting(string group, string name, string value)
         {
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Telsavex\ADOM\" + group))
             {
@@ -216,7 +216,7 @@ namespace Telsavex.Adom.Tests
             SetSetting(@"User Interface\Download And Run", "NotifyRunStarted", "false");
             SetSetting(@"User Interface\Download And Run", "NotifyRunFinished", "false");
             UserNotificationHelper.MainForm = new MainForm(startMinimized: true);
-            var trayIcon = (LoadingAnimationTrayIcon)typeof(MainForm).GetField("trayIcon", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(UserNotificationHelper.MainForm);
+            var trayIcon = Field<LoadingAnimationTrayIcon>(UserNotificationHelper.MainForm, "trayIcon");
             var notifier = new ControlAppNotifier();
             var task = new DownloadAndRunTaskInfo(DownloadAndRunTask.Parse("Id=quiet;FileToRun=/bin/true"));
 

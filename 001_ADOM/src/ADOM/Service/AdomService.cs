@@ -22,7 +22,7 @@ namespace Telsavex.Adom.Service
         private int tickRunning;
         private DateTime? lastGroupPolicyUpdate;
         private bool? userDomainInReach;
-        private static DateTime? lastRestartNotification; // set once a rejoin or a rename requires a restart: the rejoin then waits for it
+        private DateTime? lastRestartNotification; // set once a rejoin or a rename requires a restart: the rejoin then waits for it
 
         public AdomService()
         {
@@ -206,7 +206,7 @@ namespace Telsavex.Adom.Service
                 null, TimeSpan.Zero, ExtendUserAccount, delegate(DateTime now) { SettingsManager.AccountExpiresUpdate.LastRun = now; });
         }
 
-        private static bool RejoinDomainAndRollbackHostName()
+        private bool RejoinDomainAndRollbackHostName()
         {
             bool restartRequired;
             bool result = CommandsHelper.RejoinDomain(AdminCredentialsStash.Credentials, SettingsManager.General.Domain, out restartRequired);
