@@ -215,24 +215,26 @@ namespace Telsavex.Adom.Tests
         {
             SetSetting(@"User Interface\Download And Run", "NotifyRunStarted", "false");
             SetSetting(@"User Interface\Download And Run", "NotifyRunFinished", "false");
-            UserNotificationHelper.MainForm = new MainForm(startMinimized: true);
-            var trayIcon = Field<LoadingAnimationTrayIcon>(UserNotificationHelper.MainForm, "trayIcon");
             var notifier = new ControlAppNotifier();
             var task = new DownloadAndRunTaskInfo(DownloadAndRunTask.Parse("Id=quiet;FileToRun=/bin/true"));
 
-            notifier.NotifyTaskRunStarted(task);
-            Assert.False(trayIcon.IsCurrentlyAnimating);
-            notifier.NotifyTaskRunComplete(task, DownloadAndRunTaskError.Success);
-            Assert.Null(trayIcon.Tag);
+            using (MainForm form = UserNotificationHelper.MainForm = new MainForm(startMinimized: true))
+            {
+                var trayIcon = Field<LoadingAnimationTrayIcon>(form, "trayIcon");
 
-            SetSetting(@"User Interface\Download And Run", "NotifyRunStarted", "true");
-            notifier.NotifyTaskRunStarted(task);
-            Assert.True(trayIcon.IsCurrentlyAnimating);
-            Assert.Null(trayIcon.Tag); // the message waits until the animation stops
-            notifier.NotifyTaskRunComplete(task, DownloadAndRunTaskError.Success);
-            Assert.False(trayIcon.IsCurrentlyAnimating);
-            Assert.Equal("Task with ID quiet began execution..", ((ToolTipMessage)trayIcon.Tag).message);
-            UserNotificationHelper.MainForm.Dispose();
+                notifier.NotifyTaskRunStarted(task);
+                Assert.False(trayIcon.IsCurrentlyAnimating);
+                notifier.NotifyTaskRunComplete(task, DownloadAndRunTaskError.Success);
+                Assert.Null(trayIcon.Tag);
+
+                SetSetting(@"User Interface\Download And Run", "NotifyRunStarted", "true");
+                notifier.NotifyTaskRunStarted(task);
+                Assert.True(trayIcon.IsCurrentlyAnimating);
+                Assert.Null(trayIcon.Tag); // the message waits until the animation stops
+                notifier.NotifyTaskRunComplete(task, DownloadAndRunTaskError.Success);
+                Assert.False(trayIcon.IsCurrentlyAnimating);
+                Assert.Equal("Task with ID quiet began execution..", ((ToolTipMessage)trayIcon.Tag).message);
+            }
         }
 
         [Fact]
