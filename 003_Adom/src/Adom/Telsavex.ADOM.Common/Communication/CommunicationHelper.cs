@@ -26,7 +26,7 @@ namespace Telsavex.ADOM.Common.Communication
 		private static IServerChannelSinkProvider GetServerChannelSinkProvider()
 		{
 			BinaryServerFormatterSinkProvider provider = new BinaryServerFormatterSinkProvider();
-			provider.TypeFilterLevel = TypeFilterLevel.Full;
+			provider.TypeFilterLevel = TypeFilterLevel.Low;
 			return provider;
 		}
 

@@ -21,6 +21,10 @@ namespace Telsavex.ADOM.Common.Helpers
                                                 int logonProvider,
                                                 ref IntPtr accessToken);
 
+        [DllImport("kernel32.dll", SetLastError = true)]
+        [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
+        public static extern bool CloseHandle(IntPtr handle);
+
         /// <summary>
         /// Impersonates the specified user, returns null if the credentials can't be used to impersonate anything
         /// </summary>
@@ -36,8 +40,16 @@ namespace Telsavex.ADOM.Common.Helpers
                               LOGON_TYPE_PROVIDER_DEFAULT,
                               ref accessTokenPointer))
                 {
-                    WindowsIdentity windowsIdentity = new WindowsIdentity(accessTokenPointer);
-                    return windowsIdentity.Impersonate();
+                    try
+                    {
+                        // the identity keeps its own copy of the token; it stays in use by the thread while impersonating
+                        WindowsIdentity windowsIdentity = new WindowsIdentity(accessTokenPointer);
+                        return windowsIdentity.Impersonate();
+                    }
+                    finally
+                    {
+                        CloseHandle(accessTokenPointer);
+                    }
                 }
 
                 return null;

@@ -110,6 +110,8 @@ namespace Telsavex.ADOM.Common.DirectoryServices
 
                 if (!success)
                     throw new ActiveDirectoryOperationException("Setting the user's account expire date failed");
+
+                this.accountExpireDate = value;
             }
         }
 

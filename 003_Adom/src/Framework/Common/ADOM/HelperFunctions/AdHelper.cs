@@ -287,7 +287,7 @@ namespace Telsavex.ADOM.Common.Helpers
             if (string.IsNullOrEmpty(domainName))
             {
                 Domain domain = Domain.GetCurrentDomain();
-                return domain.GetDirectoryEntry();
+                return GetDomainRootConfigurationContext(domain.Name);
             }
             else
             {
