@@ -181,11 +181,12 @@ namespace Telsavex.Adom.Tests
         }
 
         [Fact]
-        public void ARunWithoutTheSuccessStringIsMailedAndALongRunTimesOut()
+        public void ARunWithoutTheSuccessStringIsMailedAndALongRunTimesOutButNotALoudOne()
         {
             SetPolicy(@"\Email", "SmtpServer", "127.0.0.1"); // the port is the test config's (App.config)
             DefineTask("Id=mailed;FileToRun=/bin/echo;FileToRunArguments=something else;SuccessString=installed;EmailForResults=it@adom.test");
             DefineTask("Id=slow;FileToRun=/bin/sleep;FileToRunArguments=2;RunTimeOut=300");
+            DefineTask("Id=loud;FileToRun=/bin/sh;FileToRunArguments=-c \"yes | head -c 200000 && echo installed\";SuccessString=installed;RunTimeOut=5000");
             var service = new CommunicationService();
             service.GetUserNotifiableDownloadAndRunTasksAndExecuteNonUserNotifiable();
 
@@ -204,6 +205,7 @@ namespace Telsavex.Adom.Tests
             }
 
             Assert.Equal(DownloadAndRunTaskError.TimeOut, service.ExecuteTaskRun("slow"));
+            Assert.Equal(DownloadAndRunTaskError.Success, service.ExecuteTaskRun("loud")); // more output than a pipe holds
         }
 
         [Fact]

@@ -375,7 +375,7 @@ namespace Telsavex.Adom.Service.Commands
 
             DateTime selectedAccountExpireDate = DateTime.Now.Add(SettingsManager.AccountExpiresUpdate.MaximumAccountInnactivity);
 
-            if (SettingsManager.AccountExpiresUpdate.ReduceAccountExpireDate && selectedAccountExpireDate < user.AccountExpireDate || selectedAccountExpireDate >= user.AccountExpireDate)
+            if (user.AccountExpireDate == null || SettingsManager.AccountExpiresUpdate.ReduceAccountExpireDate && selectedAccountExpireDate < user.AccountExpireDate || selectedAccountExpireDate >= user.AccountExpireDate)
             {
                 try
                 {

@@ -159,10 +159,11 @@ namespace Telsavex.Adom.Service.Commands.DownloadAndRun
                     taskProcess.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                     taskProcess.StartInfo.UseShellExecute = false;
                     taskProcess.Start();
+                    System.Threading.Tasks.Task<string> outputReading = taskProcess.StandardOutput.ReadToEndAsync();
 
                     if (taskProcess.WaitForExit(task.RunTimeOut))
                     {
-                        string output = taskProcess.StandardOutput.ReadToEnd();
+                        string output = outputReading.Result;
                         bool successStringEmpty = string.IsNullOrEmpty(task.SuccessString);
                         bool returnCodeMatch = taskProcess.ExitCode == task.SuccessReturnCode;
 
