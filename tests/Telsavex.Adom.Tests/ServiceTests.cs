@@ -11,6 +11,7 @@ using Telsavex.Adom.CommonTypes.DownloadAndRun;
 using Telsavex.Adom.ControlApp;
 using Telsavex.Adom.ControlApp.Forms;
 using Telsavex.Adom.ControlApp.Helpers;
+using Telsavex.Adom.Service.Commands;
 using Telsavex.Adom.Service.Commands.DownloadAndRun;
 using Telsavex.Adom.Service.Communication;
 using Telsavex.ADOM.Common;
@@ -238,6 +239,19 @@ namespace Telsavex.Adom.Tests
                 notifier.GroupPolicyRefreshed();
                 Assert.Equal("New tasks", Assert.Single(ControlAppTests.Balloons(form)).title);
             }
+        }
+
+        [Fact]
+        public void TheDescriptionTakesTheUdfsOfThePolicyOverTheLocalOnes()
+        {
+            using (RegistryKey policy = Registry.LocalMachine.CreateSubKey(@"Software\Policies\Telsavex\Adom\Policies\Computer\Description\UDF"))
+            using (RegistryKey local = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Telsavex\ADOM\Policies\Computer\Description\UDF"))
+            {
+                policy.SetValue("site", "North");
+                local.SetValue("site", "South");
+                local.SetValue("floor", "2");
+            }
+            Assert.Equal("North 2", DescriptionUpdateTemplateResolver.GeneratateDescription("%site% %floor%", "alice", "adom.test"));
         }
 
         [Fact]

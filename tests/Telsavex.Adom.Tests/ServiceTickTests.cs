@@ -42,6 +42,21 @@ namespace Telsavex.Adom.Tests
         }
 
         [Fact]
+        public void TheTickReadsTheIntervalsAndTheClearedDatesThatWereSet()
+        {
+            SettingsManager.DescriptionUpdate.DescriptionUpdateInterval = TimeSpan.FromHours(12);
+            SettingsManager.DescriptionUpdate.LastUpdate = DateTime.Now;
+            SettingsManager.DescriptionUpdate.LastUpdate = null;
+            SettingsManager.ChassisType.LastRun = null;
+            GlobalData.UserDomain = "localhost";
+
+            Tick();
+            Assert.Equal(TimeSpan.FromHours(12), SettingsManager.DescriptionUpdate.DescriptionUpdateInterval);
+            Assert.Null(SettingsManager.DescriptionUpdate.LastUpdate);
+            Assert.Null(SettingsManager.ChassisType.LastRun);
+        }
+
+        [Fact]
         public void AnEnabledFeatureRunsOnATickAndNotAgainBeforeItsInterval()
         {
             string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));

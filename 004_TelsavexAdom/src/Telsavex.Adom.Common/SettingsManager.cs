@@ -44,14 +44,14 @@ namespace Telsavex.ADOM.Common
         #region TimeSpan Setting
         private static bool SetTimeSpanSetting(string settingGroup, string key, TimeSpan newValue)
         {
-            return SetLongSetting(settingGroup, key, newValue.Ticks);
+            return SetIntegerSetting(settingGroup, key, (int)newValue.TotalMinutes);
         }
         #endregion // TimeSpan Setting
 
         #region Long Setting
         private static long? GetLongSetting(string settingGroup, string key)
         {
-            return (long?)GetSetting(settingGroup, key);
+            return GetSetting(settingGroup, key) as long?;
         }
 
         private static bool SetLongSetting(string settingGroup, string key, long newValue)
@@ -87,7 +87,7 @@ namespace Telsavex.ADOM.Common
         private static bool SetDateTimeSetting(string settingGroup, string key, DateTime? newValue)
         {
             if (!newValue.HasValue)
-                return SetStringSetting(settingGroup, key, null);
+                return SetStringSetting(settingGroup, key, string.Empty);
             else
                 return SetLongSetting(settingGroup, key, newValue.Value.ToFileTime());
         }
@@ -623,7 +623,8 @@ namespace Telsavex.ADOM.Common
 
                             foreach ( String value in settingsValueNames )
                             {
-                                result.Add(value, (String)settings.GetValue(value));
+                                if (!result.ContainsKey(value))
+                                    result.Add(value, (String)settings.GetValue(value));
                             }
                         }
 
