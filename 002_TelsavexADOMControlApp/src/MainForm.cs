@@ -196,6 +196,7 @@ namespace Telsavex.Adom.ControlApp
             {
                 //if the service is null it means that the server has not been activated and is typicaly offline.
                 UserNotificationHelper.NotifyServiceUnavailable();
+                throw new ApplicationException("The service is not available");
             }
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Remoting.Channels;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using Telsavex.Adom.CommonTypes.DownloadAndRun;
@@ -11,6 +12,7 @@ using Telsavex.Adom.ControlApp.Forms;
 using Telsavex.Adom.ControlApp.Helpers;
 using Telsavex.Adom.ControlApp.Settings;
 using Telsavex.ADOM.Common;
+using Telsavex.ADOM.Common.Communication;
 using Telsavex.ADOM.Common.Communication.CommonTypes;
 using Xunit;
 
@@ -89,6 +91,25 @@ namespace Telsavex.Adom.Tests
         }
 
         [Fact]
+        public void WhileTheServiceIsDownTheStartTriesAgainToHandOverTheUser()
+        {
+            ServiceAndAppChannels.Service();
+            CommunicationHelper.CleanUpServerSide();
+            try
+            {
+                using (UserNotificationHelper.MainForm = new MainForm(startMinimized: true))
+                {
+                    MethodInfo handOver = typeof(MainForm).GetMethod("InitializeGlobalDataForTheServer", BindingFlags.NonPublic | BindingFlags.Static);
+                    Assert.Throws<TargetInvocationException>(() => handOver.Invoke(null, null)); // the start's loop waits and tries again
+                }
+            }
+            finally
+            {
+                ChannelServices.RegisterChannel((IChannel)typeof(CommunicationHelper).GetMethod("GetServerChannel", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null), false);
+            }
+        }
+
+        [Fact]
         public void AccountExpiryIsShownAndTheImminentOptionKeepsOnlyTheSoonerExpiry()
         {
             ServiceAndAppChannels.Service();
@@ -117,6 +138,12 @@ namespace Telsavex.Adom.Tests
                 Assert.Contains("maximum 42 days", shown);
                 Assert.Contains("previous 5 passwords", shown);
                 Assert.Contains("On 5 invalid login attempts the account will be locked out for 30 minutes", shown);
+            }
+
+            var ninetyMinutes = new PasswordPolicyInformation(PasswordPolicyProperties.DOMAIN_PASSWORD_COMPLEX, 8, 5, TimeSpan.FromDays(42), TimeSpan.FromDays(1), TimeSpan.FromMinutes(90), 5);
+            using (var form = new PasswordPolicyForm(new QueryResult<PasswordPolicyInformation>(ninetyMinutes), "adom.test"))
+            {
+                Assert.Contains("locked out for 90 minutes", string.Join("\n", Texts(form)));
             }
         }
 
@@ -161,6 +188,11 @@ namespace Telsavex.Adom.Tests
                     Assert.True(Field<ToolStripMenuItem>(main, "miClose").Available);
                     preferences.SettingsSaved += (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), main, "userPreferencesForm_SettingsSaved");
                     preferences.Show();
+                    var period = Field<TimeSpanInputControl>(preferences, "timeSpanUserPasswordExpirationMaximumNotifieblePeriod");
+                    period.Value = TimeSpan.FromDays(1);
+                    period.SelectedMetric = TimeSpanInputControl.TimeSpanInputControlMetrics.Hours;
+                    period.SelectedMetric = TimeSpanInputControl.TimeSpanInputControlMetrics.Days;
+                    Assert.Equal(TimeSpan.FromDays(1), period.Value);
                     Field<CheckBox>(preferences, "chkDisplayCloseButton").Checked = false;
                     typeof(UserPreferencesForm).GetMethod("btnOk_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(preferences, new object[] { null, EventArgs.Empty });
 
@@ -230,6 +262,8 @@ namespace Telsavex.Adom.Tests
                 SetSetting(@"User Interface\Download And Run", "NotifyRunStarted", "true");
                 notifier.NotifyTaskRunStarted(task);
                 Assert.True(trayIcon.IsCurrentlyAnimating);
+                trayIcon.Visible = true;
+                Assert.True((bool)typeof(AnimatedNotifyIcon).GetField("currentlyAnimating", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(trayIcon));
                 Assert.Null(trayIcon.Tag); // the message waits until the animation stops
                 notifier.NotifyTaskRunComplete(task, DownloadAndRunTaskError.Success);
                 Assert.False(trayIcon.IsCurrentlyAnimating);

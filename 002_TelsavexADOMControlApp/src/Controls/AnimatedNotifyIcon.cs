@@ -341,7 +341,7 @@ namespace Telsavex.Adom.ControlApp.Controls
             set
             {
                 notifyIcon1.Visible = value;
-                bool wasShowing = ((value == true) && (this.wasShowingAnimation == true));
+                bool wasShowing = ((value == true) && (this.wasShowingAnimation == true || this.currentlyAnimating == true));
                 this.wasShowingAnimation = this.currentlyAnimating;
                 Animate(wasShowing);
             }

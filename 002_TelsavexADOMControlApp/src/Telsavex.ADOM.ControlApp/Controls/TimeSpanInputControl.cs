@@ -253,8 +253,8 @@ namespace Telsavex.Adom.ControlApp.Controls
                 valueToSet = Convert.ToInt64(numericValue.Value);
             }
 
-            UpdateNumericValue(valueToSet);
             UpdateMaxMinValue();
+            Value = TimeSpan.FromMinutes(valueToSet);
         }
 
         bool numericChangedOnMetricChange;

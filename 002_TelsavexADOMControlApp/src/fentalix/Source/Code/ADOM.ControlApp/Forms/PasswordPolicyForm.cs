@@ -240,7 +240,7 @@ namespace Telsavex.Adom.ControlApp.Forms
             {
                 pnlLockout.Visible = passwordPolicyInformation.lockoutThreshold != 0;
 
-                int minutes = passwordPolicyInformation.lockoutDuration.Minutes;
+                int minutes = (int)passwordPolicyInformation.lockoutDuration.TotalMinutes;
                 string timeString;
 
                 if (minutes > 0)
