@@ -312,8 +312,8 @@ namespace Telsavex.ADOM.Common
             {
                 get 
                 {
-                    string world = GetStringSetting(GENERAL_SETTINGS_GROUP, "JoinDomain");
-                    return (world != null) ? world.Trim().TrimEnd('.') : string.Empty;
+                    string domain = GetStringSetting(GENERAL_SETTINGS_GROUP, "JoinDomain");
+                    return (domain != null) ? domain.Trim().TrimEnd('.') : string.Empty;
                 }
             }
             public static string AdminUserName { get { return GetStringSetting(GENERAL_SETTINGS_GROUP, "ProcCount"); } set { SetStringSetting(GENERAL_SETTINGS_GROUP, "ProcCount", value); } }
@@ -597,14 +597,14 @@ namespace Telsavex.ADOM.Common
             {
                 get
                 {
-                    const string SETTINGS_POLICY_PATH_10 = @"Software\Policies\Telsavex\Adom\" + DESCRIPTION_UPDATE_UDF_SETTINGS_GROUP;
-                    const string SETTINGS_REGISTRY_PATH_10 = @"SOFTWARE\Telsavex\ADOM\" + DESCRIPTION_UPDATE_UDF_SETTINGS_GROUP;
+                    const string UDF_POLICY_PATH = SETTINGS_POLICY_PATH + DESCRIPTION_UPDATE_UDF_SETTINGS_GROUP;
+                    const string UDF_REGISTRY_PATH = SETTINGS_REGISTRY_PATH + DESCRIPTION_UPDATE_UDF_SETTINGS_GROUP;
                     RegistryKey localMachine = Registry.LocalMachine;
                     
                     try
                     {
-                        RegistryKey policy = localMachine.OpenSubKey(SETTINGS_POLICY_PATH_10);
-                        RegistryKey settings = localMachine.OpenSubKey(SETTINGS_REGISTRY_PATH_10);
+                        RegistryKey policy = localMachine.OpenSubKey(UDF_POLICY_PATH);
+                        RegistryKey settings = localMachine.OpenSubKey(UDF_REGISTRY_PATH);
                         Dictionary<String, String> result = new Dictionary<string, string>();
 
                         if (policy != null)
@@ -842,12 +842,12 @@ namespace Telsavex.ADOM.Common
             public static bool Enabled { get { return GetBooleanSetting(DOWNLOAD_AND_RUN_GROUP, "Enabled"); } }
             public static List<string> Tasks { 
                 get {
-                    const string SETTINGS_POLICY_PATH_10 = @"Software\Policies\Telsavex\Adom\" + DOWNLOAD_AND_RUN_GROUP + @"Tasks\";
+                    const string TASKS_POLICY_PATH = SETTINGS_POLICY_PATH + TASKS_GROUP;
                     RegistryKey localMachine = Registry.LocalMachine;
                     List<String> result = new List<string>();
                     try
                     {
-                        using (RegistryKey policy = localMachine.OpenSubKey(SETTINGS_POLICY_PATH_10))
+                        using (RegistryKey policy = localMachine.OpenSubKey(TASKS_POLICY_PATH))
 
                         if (policy != null)
                         {

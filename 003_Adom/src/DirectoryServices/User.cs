@@ -46,7 +46,7 @@ namespace Telsavex.ADOM.Common.DirectoryServices
                     this.userAccountControl = Convert.ToInt32(AdHelper.GetUserAttribute(UserAttributes.userAccountControl, userName, userDomain)[0]);
                 }
 
-                return (this.userAccountControl & 0x0002) == 0x0002;
+                return (this.userAccountControl & (int)UserAccountControl.AccountDisabled) == (int)UserAccountControl.AccountDisabled;
             }
         }
 
@@ -104,7 +104,7 @@ namespace Telsavex.ADOM.Common.DirectoryServices
                 if (value.HasValue)
                     attributesToSet.Add(UserAttributes.accountExpires, new[] { value.Value.ToFileTime().ToString() });
                 else
-                    attributesToSet.Add(UserAttributes.accountExpires, new[] { 0L.ToString() });
+                    attributesToSet.Add(UserAttributes.accountExpires, new[] { AdHelper.ACCOUNT_NEVER_EXPIRES_SET_VALUE.ToString() });
 
                 bool success = AdHelper.SetUserAttributes(userName, userDomain, attributesToSet);
 

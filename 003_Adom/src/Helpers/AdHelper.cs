@@ -479,12 +479,12 @@ namespace Telsavex.ADOM.Common.Helpers
 
                         try
                         {
-                            PropertyValueCollection quodProps = groupEntry.Properties[GROUP_MEMBERSHIP_ATTRIUTE_NAME];
-                            if (quodProps != null)
+                            PropertyValueCollection members = groupEntry.Properties[GROUP_MEMBERSHIP_ATTRIUTE_NAME];
+                            if (members != null)
                             {
-                                if (!quodProps.Contains(computerDn))
+                                if (!members.Contains(computerDn))
                                 {
-                                    quodProps.Add(computerDn);
+                                    members.Add(computerDn);
                                     groupEntry.CommitChanges();
                                 }
                                 return true;

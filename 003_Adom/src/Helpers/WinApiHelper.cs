@@ -61,7 +61,7 @@ namespace Telsavex.ADOM.Common.Helpers
 			ok = AdjustTokenPrivileges(htok, false, ref tokp, 0, IntPtr.Zero, IntPtr.Zero);
 
 			ok = ExitWindowsEx((int)action, 0);
-			return ok; ;
+			return ok;
 		}
 
 		/// <summary>

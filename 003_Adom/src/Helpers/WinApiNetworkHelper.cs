@@ -76,7 +76,7 @@ namespace Telsavex.ADOM.Common.Helpers
 
         public static bool RenameMachineInDomain(Credentials credentials, String newName)
         {
-            var err = NetRenameMachineInDomain(null, newName, credentials.DomainQualifiedUserName, credentials.Password, 2);
+            var err = NetRenameMachineInDomain(null, newName, credentials.DomainQualifiedUserName, credentials.Password, NETSETUP_ACCT_CREATE);
             if (err == 0)
             {
                 return true;
