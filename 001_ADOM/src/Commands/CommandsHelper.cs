@@ -31,12 +31,10 @@ namespace Telsavex.Adom.Service.Commands
         {
             try
             {
-                string groupNameTemplate = SettingsManager.ChassisType.GetGroupNameForChassisType(chassisType);
+                string groupName = SettingsManager.ChassisType.GetGroupNameForChassisType(chassisType);
 
-                if (!string.IsNullOrEmpty(groupNameTemplate))
+                if (!string.IsNullOrEmpty(groupName))
                 {
-                    string groupName = groupNameTemplate;
-
                     if (AdHelper.ComputerAccountExists(Environment.MachineName, GlobalData.UserDomain))
                     {
                         return AdHelper.AddComputerAccountToGroup(Environment.MachineName, GlobalData.UserDomain, groupName);
@@ -75,7 +73,7 @@ namespace Telsavex.Adom.Service.Commands
 
                 if (!string.IsNullOrEmpty(userPath))
                 {
-                    adPathResolver.PlaceholdersValuesCollection.Add(new KeyValuePair<string, string>("<%usrpath%>", userPath));
+                    adPathResolver.PlaceholdersValuesCollection.Add(new KeyValuePair<string, string>(SettingsManager.ChassisType.UserPathPlaceholder, userPath));
                 }
 
                 string resolvedPath;
@@ -165,8 +163,7 @@ namespace Telsavex.Adom.Service.Commands
 
         private static bool RunSECEDIT()
         {
-            bool result = CommandLineUtility.RunSilently("SECEDIT", "/REFRESHPOLICY MACHINE_POLICY /ENFORCE", CheckForSeceditSuccess);
-            return result;
+            return CommandLineUtility.RunSilently("SECEDIT", "/REFRESHPOLICY MACHINE_POLICY /ENFORCE", CheckForSeceditSuccess);
         }
 
         private static bool CheckForGpuSuccess(string output)
@@ -187,9 +184,9 @@ namespace Telsavex.Adom.Service.Commands
             return true;
         }
 
-        public static bool RejoinDomain(Credentials credentials, string domainNameToJoin, out bool restartReuired)
+        public static bool RejoinDomain(Credentials credentials, string domainNameToJoin, out bool restartRequired)
         {
-            restartReuired = false;
+            restartRequired = false;
 
             if (NetworkHelper.IsInDomain(domainNameToJoin))
             {
@@ -198,7 +195,7 @@ namespace Telsavex.Adom.Service.Commands
 
             if (WinApiNetworkHelper.JoinDomain(credentials, domainNameToJoin))
             {
-                restartReuired = true;
+                restartRequired = true;
                 return true;
             }
 
@@ -207,9 +204,9 @@ namespace Telsavex.Adom.Service.Commands
 
         #region computer name commands
 
-        public static bool RenameMachine(Credentials credentials, string newName, string domain, out bool restrtRequired)
+        public static bool RenameMachine(Credentials credentials, string newName, string domain, out bool restartRequired)
         {
-            restrtRequired = false;
+            restartRequired = false;
 
             if (string.IsNullOrEmpty(credentials.Domain) || string.IsNullOrEmpty(credentials.UserName))
             {
@@ -224,7 +221,7 @@ namespace Telsavex.Adom.Service.Commands
 
             if (result)
             {
-                restrtRequired = true;
+                restartRequired = true;
             }
 
             return result;
@@ -307,10 +304,10 @@ namespace Telsavex.Adom.Service.Commands
         #region PASSWORD EXPIRES
         public static QueryResult<PasswordPolicyInformation> GetPasswordPolicy(string domain)
         {
-            PasswordPolicyInformation tmp = AdHelper.GetPasswordPolicy(domain);
-            if (tmp != null)
+            PasswordPolicyInformation passwordPolicy = AdHelper.GetPasswordPolicy(domain);
+            if (passwordPolicy != null)
             {
-                return new QueryResult<PasswordPolicyInformation>(tmp);
+                return new QueryResult<PasswordPolicyInformation>(passwordPolicy);
             }
 
             return new QueryResult<PasswordPolicyInformation>();
@@ -346,7 +343,7 @@ namespace Telsavex.Adom.Service.Commands
         #endregion
 
         #region Auto-extend account
-        public static bool ExtenedUserAccount(Telsavex.ADOM.Common.DirectoryServices.User user)
+        public static bool ExtenedUserAccount(User user)
         {
             if (user == null)
             {

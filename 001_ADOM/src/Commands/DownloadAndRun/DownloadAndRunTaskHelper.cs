@@ -94,7 +94,7 @@ namespace Telsavex.Adom.Service.Commands.DownloadAndRun
             return true;
         }
 
-        public static DownloadAndRunTaskError DownloadTask(Telsavex.Adom.CommonTypes.DownloadAndRun.DownloadAndRunTask task)
+        public static DownloadAndRunTaskError DownloadTask(DownloadAndRunTask task)
         {
             try
             {
@@ -120,7 +120,7 @@ namespace Telsavex.Adom.Service.Commands.DownloadAndRun
             }
         }
 
-        public static DownloadAndRunTaskError DeleteTask(Telsavex.Adom.CommonTypes.DownloadAndRun.DownloadAndRunTask task)
+        public static DownloadAndRunTaskError DeleteTask(DownloadAndRunTask task)
         {
             try
             {
@@ -141,7 +141,7 @@ namespace Telsavex.Adom.Service.Commands.DownloadAndRun
             }
         }
 
-        public static DownloadAndRunTaskError RunTask(Telsavex.Adom.CommonTypes.DownloadAndRun.DownloadAndRunTask task)
+        public static DownloadAndRunTaskError RunTask(DownloadAndRunTask task)
         {
             using (Process taskProcess = new Process())
             {
@@ -204,7 +204,7 @@ namespace Telsavex.Adom.Service.Commands.DownloadAndRun
             }
         }
 
-        private static void SendEmail(Telsavex.Adom.CommonTypes.DownloadAndRun.DownloadAndRunTask task, string output)
+        private static void SendEmail(DownloadAndRunTask task, string output)
         {
             try
             {
