@@ -40,7 +40,7 @@ namespace Telsavex.Adom.ControlApp
                     }
 
                 //cached query refresh
-                CachebleQueriesManager.UpdateCache(Helpers.UserInformationHelper.GetUserName(), Helpers.UserInformationHelper.GetUserDomain());
+                CachebleQueriesManager.UpdateCache(UserInformationHelper.GetUserName(), UserInformationHelper.GetUserDomain());
             }
         }
 
@@ -163,7 +163,7 @@ namespace Telsavex.Adom.ControlApp
         {
             if (SettingsManager.DonwloadAndRun.Enabled && SettingsManager.DonwloadAndRun.NotifyUser)
             {
-                ADOM.ControlApp.Helpers.Misc.CheckForNewTasksAndNotifyUser();
+                Misc.CheckForNewTasksAndNotifyUser();
             }
         }
 
@@ -188,7 +188,7 @@ namespace Telsavex.Adom.ControlApp
             if (SettingsManager.UserInterface.PasswordNeedsToBeChangedNotification.EnableNotification)
             {
                 if (!PasswordNeedToChangeLastShownTime.HasValue ||
-                    PasswordNeedToChangeLastShownTime.Value.Add(Telsavex.ADOM.Common.SettingsManager.UserInterface.PasswordNeedsToBeChangedNotification.NotificationPeriod) <= DateTime.Now)
+                    PasswordNeedToChangeLastShownTime.Value.Add(SettingsManager.UserInterface.PasswordNeedsToBeChangedNotification.NotificationPeriod) <= DateTime.Now)
                 {
                     PasswordNeedToChangeLastShownTime = DateTime.Now;
                     UserNotificationHelper.NotifyPasswordNeedsToBeChanged();

@@ -77,9 +77,9 @@ namespace Telsavex.Adom.ControlApp
             if (!UserInformationHelper.UserLoggedLocally)
             {
                 InitServiceVariables();
-                var userPrefether = new PreferencesSettings();
+                var userPreferences = new PreferencesSettings();
 
-                NotifyPasswordExpiration(userPrefether.UserPasswordExpirationMaximumNotifieblePeriod);
+                NotifyPasswordExpiration(userPreferences.UserPasswordExpirationMaximumNotifieblePeriod);
 
                 if (!Misc.IsLicenseCorrect())
                 {

@@ -48,7 +48,7 @@ namespace Telsavex.Adom.ControlApp.Forms
             else
             {
                 this.chkAlwaysNotify.Checked = true;
-                this.timeSpanUserPasswordExpirationMaximumNotifieblePeriod.Value = ADOM.Common.SettingsManager.UserInterface.ExpirationNotification.UserPasswordExpirationMaximumNotifieblePeriod;
+                this.timeSpanUserPasswordExpirationMaximumNotifieblePeriod.Value = SettingsManager.UserInterface.ExpirationNotification.UserPasswordExpirationMaximumNotifieblePeriod;
             }
             //
             //The Download And Run Tab
@@ -73,7 +73,7 @@ namespace Telsavex.Adom.ControlApp.Forms
             settings.ShowImminentNotificationOnly = chkShowImminentNotificationOnly.Checked;
             if (chkAlwaysNotify.Checked)
             {
-                settings.UserPasswordExpirationMaximumNotifieblePeriod = TimeSpan.Zero; ;
+                settings.UserPasswordExpirationMaximumNotifieblePeriod = TimeSpan.Zero;
             }
             else
             {

@@ -9,8 +9,8 @@ namespace Telsavex.Adom.ControlApp.Helpers
     internal static class LogOnScriptHelper
     {
         private const string DEFAULT_SCRIPT_PATH = @"\\{0}\NETLOGON\";
-        private static readonly string DEFAULT_SCRIPT_PATH2 = System.Environment.ExpandEnvironmentVariables(string.Format(@"\\{0}\SYSVOL\{0}\scripts\", SettingsManager.General.Domain));
-        private const string RUN_SCRIPT_FORMAT = "cmd";
+        private static readonly string SYSVOL_SCRIPT_PATH = Environment.ExpandEnvironmentVariables(string.Format(@"\\{0}\SYSVOL\{0}\scripts\", SettingsManager.General.Domain));
+        private const string RUN_SCRIPT_PROGRAM = "cmd";
         private const string RUN_SCRIPT_ARGUMENTS_FORMAT = "/c \"\"{0}\"\"";
 
 
@@ -50,7 +50,7 @@ namespace Telsavex.Adom.ControlApp.Helpers
 
                         if (!File.Exists(scriptFullname))
                         {
-                            scriptFullname = Environment.ExpandEnvironmentVariables(DEFAULT_SCRIPT_PATH2 + scriptName);
+                            scriptFullname = Environment.ExpandEnvironmentVariables(SYSVOL_SCRIPT_PATH + scriptName);
 
                             if (!File.Exists(scriptFullname))
                             {
@@ -62,7 +62,7 @@ namespace Telsavex.Adom.ControlApp.Helpers
                     if (scriptFullname != null)
                     {
                         // Script found, executing
-                        CommandLineUtility.Run(RUN_SCRIPT_FORMAT, string.Format(RUN_SCRIPT_ARGUMENTS_FORMAT, scriptFullname));
+                        CommandLineUtility.Run(RUN_SCRIPT_PROGRAM, string.Format(RUN_SCRIPT_ARGUMENTS_FORMAT, scriptFullname));
                         communicationService.NotifyLogonScriptRunSuccessfully();
                     }
                     else

@@ -211,7 +211,7 @@ namespace Telsavex.Adom.ControlApp.Helpers
 
         private static ToolTipMessage GetPasswordExpireErrorMessage(string domainUsed)
         {
-            string errorMessage = String.Format(ACCOUNT_EXPIRE_ERROR_MESSAGE, domainUsed);
+            string errorMessage = String.Format(PASSWORD_EXPIRE_ERROR_MESSAGE, domainUsed);
             return new ToolTipMessage("Error Obtaining Data", errorMessage, ToolTipIcon.Error);
         }
 
@@ -234,7 +234,7 @@ namespace Telsavex.Adom.ControlApp.Helpers
             if (!string.IsNullOrEmpty(message))
             {
                 return new ToolTipMessage(ACCOUNT_EXPIRATION_MESSAGES_TITLE, message, ToolTipIcon.Info,
-                                          (ToolTipMessage.ClickHandler)null);
+                                          null);
             }
 
             return null;

@@ -48,7 +48,7 @@ namespace Telsavex.Adom.ControlApp.Settings
         }
 
 
-        ///#region ExpirationNotification
+        #region ExpirationNotification
         public bool NotifyUserOfAccountExpirationStatusUponUnlockOrSuspendResume
         {
             get
@@ -158,10 +158,10 @@ namespace Telsavex.Adom.ControlApp.Settings
                 SetInteger("UserPasswordExpirationMaximumNotifieblePeriod", Convert.ToInt32(value.TotalMinutes));
             }
         }
-        ///#end region
+        #endregion
 
 
-        ///#region DownloadAndRun
+        #region DownloadAndRun
         public bool NotifyDownloadStarted
         {
             get
@@ -293,7 +293,7 @@ namespace Telsavex.Adom.ControlApp.Settings
                 SetBoolean("ShowDownloadAndRunManagerButton", value);
             }
         }
-        ///#end region
+        #endregion
 
         private static bool UseUserPreferences()
         {
