@@ -68,6 +68,7 @@ namespace Telsavex.ADOM.Common
             if (exceptionToLog == null)
             {
                 LogWarning(additionalInformation);
+                return;
             }
 
             StringBuilder messageBuilder = new StringBuilder();

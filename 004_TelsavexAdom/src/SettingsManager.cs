@@ -236,8 +236,8 @@ namespace Telsavex.ADOM.Common
                 if (settingsKey == null)
                     settingsKey = localMachine.CreateSubKey(SETTINGS_REGISTRY_PATH + settingGroup);
 
-                settingsKey.SetValue(key, value, type);
-                settingsKey.Close();
+                using (settingsKey)
+                    settingsKey.SetValue(key, value, type);
                 return true;
             }
             catch (Exception ex)
@@ -603,32 +603,34 @@ namespace Telsavex.ADOM.Common
                     
                     try
                     {
-                        RegistryKey policy = localMachine.OpenSubKey(UDF_POLICY_PATH);
-                        RegistryKey settings = localMachine.OpenSubKey(UDF_REGISTRY_PATH);
-                        Dictionary<String, String> result = new Dictionary<string, string>();
-
-                        if (policy != null)
-                        { 
-                            String[] policyValueNames = policy.GetValueNames();
-                            
-                            foreach ( String value in policyValueNames )
-                            {
-                                result.Add(value, (String)policy.GetValue(value));
-                            }
-                        }
-
-                        if (settings != null)
+                        using (RegistryKey policy = localMachine.OpenSubKey(UDF_POLICY_PATH))
+                        using (RegistryKey settings = localMachine.OpenSubKey(UDF_REGISTRY_PATH))
                         {
-                            String[] settingsValueNames = settings.GetValueNames();
+                            Dictionary<String, String> result = new Dictionary<string, string>();
 
-                            foreach ( String value in settingsValueNames )
-                            {
-                                if (!result.ContainsKey(value))
-                                    result.Add(value, (String)settings.GetValue(value));
+                            if (policy != null)
+                            { 
+                                String[] policyValueNames = policy.GetValueNames();
+                            
+                                foreach ( String value in policyValueNames )
+                                {
+                                    result.Add(value, (String)policy.GetValue(value));
+                                }
                             }
-                        }
 
-                        return result;
+                            if (settings != null)
+                            {
+                                String[] settingsValueNames = settings.GetValueNames();
+
+                                foreach ( String value in settingsValueNames )
+                                {
+                                    if (!result.ContainsKey(value))
+                                        result.Add(value, (String)settings.GetValue(value));
+                                }
+                            }
+
+                            return result;
+                        }
                     }
                     catch (Exception ex)
                     {

@@ -1,5 +1,8 @@
 using System;
+using System.IO;
+using System.Text.RegularExpressions;
 using Telsavex.Adom.CommonTypes.DownloadAndRun;
+using Telsavex.ADOM.Common;
 using Telsavex.ADOM.Common.Communication.CommonTypes;
 using Telsavex.ADOM.Common.Helpers.Security;
 using Telsavex.ADOM.Common.Misc;
@@ -77,6 +80,15 @@ namespace Telsavex.Adom.Tests
 
             Assert.Equal("LDAP://OU=Laptops,OU=Sales,DC=adom,DC=test", resolver.ResolvePath("OU=Laptops,../<%usrpath%>"));
             Assert.Equal("LDAP://OU=Laptops,DC=adom,DC=test", resolver.ResolvePath("LDAP://OU=Laptops,../../<%usrpath%>"));
+        }
+
+        [Fact]
+        public void AMessageLoggedAsAnErrorWithoutAnExceptionIsWrittenOnce()
+        {
+            string marker = Guid.NewGuid().ToString("N");
+            LogHelper.LogError(null, marker);
+            string log = File.ReadAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Telsavex/Adom/logs/logfile.txt"));
+            Assert.Single(Regex.Matches(log, marker));
         }
 
         [Fact]
