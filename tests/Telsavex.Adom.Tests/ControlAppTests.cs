@@ -110,6 +110,21 @@ namespace Telsavex.Adom.Tests
         }
 
         [Fact]
+        public void ClosingTheAppTakesItsChannelDown()
+        {
+            ServiceAndAppChannels.Service();
+            CommunicationHelper.CleanUpClientSide();
+            try
+            {
+                Assert.Null(CommunicationHelper.Notifier);
+            }
+            finally
+            {
+                ChannelServices.RegisterChannel((IChannel)typeof(CommunicationHelper).GetMethod("GetClientChannel", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null), false);
+            }
+        }
+
+        [Fact]
         public void AccountExpiryIsShownAndTheImminentOptionKeepsOnlyTheSoonerExpiry()
         {
             ServiceAndAppChannels.Service();

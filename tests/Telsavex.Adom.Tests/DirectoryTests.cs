@@ -49,6 +49,12 @@ namespace Telsavex.Adom.Tests
         }
 
         [Fact]
+        public void AComputerTheDirectoryDoesNotHaveIsNotAddedToAGroup()
+        {
+            Assert.False(AdHelper.AddComputerAccountToGroup("nosuchpc", DOMAIN, "Domain Computers"));
+        }
+
+        [Fact]
         public void ADisabledUserThatMustChangeThePasswordIsToldThroughTheChannel()
         {
             RecordingNotifier.Calls.Clear();

@@ -4,6 +4,7 @@ using System.Text.RegularExpressions;
 using Telsavex.Adom.CommonTypes.DownloadAndRun;
 using Telsavex.ADOM.Common;
 using Telsavex.ADOM.Common.Communication.CommonTypes;
+using Telsavex.ADOM.Common.Helpers;
 using Telsavex.ADOM.Common.Helpers.Security;
 using Telsavex.ADOM.Common.Misc;
 using Xunit;
@@ -80,6 +81,7 @@ namespace Telsavex.Adom.Tests
 
             Assert.Equal("LDAP://OU=Laptops,OU=Sales,DC=adom,DC=test", resolver.ResolvePath("OU=Laptops,../<%usrpath%>"));
             Assert.Equal("LDAP://OU=Laptops,DC=adom,DC=test", resolver.ResolvePath("LDAP://OU=Laptops,../../<%usrpath%>"));
+            Assert.Equal("LDAP://OU=Laptops,DC=adom,DC=test", resolver.ResolvePath("OU=Laptops,DC=adom,DC=test,../"));
         }
 
         [Fact]
@@ -89,6 +91,12 @@ namespace Telsavex.Adom.Tests
             LogHelper.LogError(null, marker);
             string log = File.ReadAllText(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Telsavex/Adom/logs/logfile.txt"));
             Assert.Single(Regex.Matches(log, marker));
+        }
+
+        [Fact]
+        public void ACommandWithMoreOutputThanAPipeHoldsIsCheckedWhenItEnds()
+        {
+            Assert.True(CommandLineUtility.RunSilently("/bin/sh", "-c \"yes | head -c 200000; echo done\"", output => output.EndsWith("done\n"), 5000));
         }
 
         [Fact]

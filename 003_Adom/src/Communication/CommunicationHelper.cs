@@ -56,6 +56,7 @@ namespace Telsavex.ADOM.Common.Communication
 			result["ref"] = "ipc";
 			result["authorizedGroup"] = "Everyone";
 			result["exclusiveAddressUse"] = "false";
+			result["name"] = CLIENT_CHANNEL_NAME;
 
 			return result;
 		}

@@ -148,8 +148,8 @@ namespace Telsavex.ADOM.Common.Helpers
                 // if we got till here we know for sure that the user exists
                 try
                 {
-                    DirectoryEntry de = result.GetDirectoryEntry();
-                    de.Invoke("ChangePassword", new object[] { usersCredentials.Password, newPassword });
+                    using (DirectoryEntry de = result.GetDirectoryEntry())
+                        de.Invoke("ChangePassword", new object[] { usersCredentials.Password, newPassword });
                     return ChangePasswordError.NoError;
 
 
@@ -452,6 +452,11 @@ namespace Telsavex.ADOM.Common.Helpers
 
             using (DirectoryEntry rootComputerObjectForPath = GetComputerAccountEntry(computerName, domain))
             {
+                if (rootComputerObjectForPath == null)
+                {
+                    return false;
+                }
+
                 computerDn = (string)rootComputerObjectForPath.Properties["distinguishedName"][0];
                 rootComputerObjectForPath.Close();
                 if (string.IsNullOrEmpty(groupName))
@@ -460,7 +465,8 @@ namespace Telsavex.ADOM.Common.Helpers
                     return false;
                 }
 
-                using (DirectorySearcher groupSer = new DirectorySearcher("(&(objectClass=group)(CN=" + EscapeLdapFilterValue(groupName) + "))"
+                using (DirectoryEntry root = GetDomainRootObject(domain))
+                using (DirectorySearcher groupSer = new DirectorySearcher(root, "(&(objectClass=group)(CN=" + EscapeLdapFilterValue(groupName) + "))"
                     , new[] { GROUP_MEMBERSHIP_ATTRIUTE_NAME }
                     , System.DirectoryServices.SearchScope.Subtree))
                 {
@@ -518,8 +524,11 @@ namespace Telsavex.ADOM.Common.Helpers
             {
                 try
                 {
-                    deToMove.MoveTo(new DirectoryEntry(newLocation));
-                    deToMove.CommitChanges();
+                    using (DirectoryEntry target = new DirectoryEntry(newLocation))
+                    {
+                        deToMove.MoveTo(target);
+                        deToMove.CommitChanges();
+                    }
                 }
                 catch (InvalidOperationException ex)
                 {
@@ -538,8 +547,7 @@ namespace Telsavex.ADOM.Common.Helpers
 
             try
             {
-                RegistryKey key = hklm.OpenSubKey(DYNAMIC_SITE_REGISTRY_PATH);
-
+                using (RegistryKey key = hklm.OpenSubKey(DYNAMIC_SITE_REGISTRY_PATH))
                 return (string)key.GetValue(DYNAMIC_SITE_KEY);
             }
             catch (Exception)

@@ -50,12 +50,13 @@ namespace Telsavex.ADOM.Common.Helpers
                 Proc.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 Proc.StartInfo.UseShellExecute = false;
                 Proc.Start();
+                System.Threading.Tasks.Task<string> outputReading = Proc.StandardOutput.ReadToEndAsync();
 
                 if (Proc.WaitForExit(waitingTime))
                 {
                     if (successChecker != null)
                     {
-                        return successChecker.Invoke(Proc.StandardOutput.ReadToEnd());
+                        return successChecker.Invoke(outputReading.Result);
                     }
                     else
                     {

@@ -49,7 +49,7 @@ namespace Telsavex.ADOM.Common.Helpers
 
         private static string GetFullyQualifiedDomainName(string netBiosDomainName)
         {
-            RegistryKey domainCache = Registry.LocalMachine.OpenSubKey(DOMAIN_CACHE_REGISTRY_PATH);
+            using (RegistryKey domainCache = Registry.LocalMachine.OpenSubKey(DOMAIN_CACHE_REGISTRY_PATH))
             if (domainCache != null)
             {
                 return (string)domainCache.GetValue(netBiosDomainName);
@@ -123,7 +123,7 @@ namespace Telsavex.ADOM.Common.Helpers
 
             destinationLocation = Environment.ExpandEnvironmentVariables(destinationLocation);
 
-            WebClient webClient = new WebClient();
+            using (WebClient webClient = new WebClient())
             try
             {
                 webClient.DownloadFile(source, destinationLocation);

@@ -38,6 +38,9 @@ namespace Telsavex.ADOM.Common.Helpers
 		[DllImport("user32.dll", ExactSpelling = true, SetLastError = true)]
 		internal static extern bool ExitWindowsEx(int flg, int rea);
 
+		[DllImport("kernel32.dll", SetLastError = true)]
+		internal static extern bool CloseHandle(IntPtr handle);
+
 		Credentials credentials;
 
 		public WinApiHelper(Credentials credentials)
@@ -59,6 +62,7 @@ namespace Telsavex.ADOM.Common.Helpers
 
 			ok = LookupPrivilegeValue(null, SE_SHUTDOWN_NAME, ref tokp.Luid);
 			ok = AdjustTokenPrivileges(htok, false, ref tokp, 0, IntPtr.Zero, IntPtr.Zero);
+			CloseHandle(htok);
 
 			ok = ExitWindowsEx((int)action, 0);
 			return ok;

@@ -62,7 +62,7 @@ namespace Telsavex.ADOM.Common.Misc
                 // get the number of appearances of '../' in series
                 var index = seachStartIndex;
                 for (; 
-                    stringToWorkOn.Substring(index + ONE_LEVEL_UP_PLACEHOLDER.Length, ONE_LEVEL_UP_PLACEHOLDER.Length) == ONE_LEVEL_UP_PLACEHOLDER;
+                    stringToWorkOn.Substring(index + ONE_LEVEL_UP_PLACEHOLDER.Length).StartsWith(ONE_LEVEL_UP_PLACEHOLDER, StringComparison.Ordinal);
                     index+=ONE_LEVEL_UP_PLACEHOLDER.Length)
                 {
                     numOfLevelsUp++;

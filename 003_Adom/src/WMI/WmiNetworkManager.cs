@@ -26,7 +26,7 @@ namespace Telsavex.ADOM.Common.WMI
         /// </summary>
         public string GetCurrentLoggedInDomainQualifiedUserName()
         {
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher(thisMachineManagementScope, new ObjectQuery("Select UserName from Win32_ComputerSystem"));
+            using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(thisMachineManagementScope, new ObjectQuery("Select UserName from Win32_ComputerSystem")))
             using (ManagementObjectCollection col = searcher.Get())
             {
                 foreach (ManagementObject o in col)
@@ -49,7 +49,7 @@ namespace Telsavex.ADOM.Common.WMI
                 }
 
                 var mcQuery = new ObjectQuery("Select DomainRole from Win32_ComputerSystem");
-                ManagementObjectSearcher mcObj = new ManagementObjectSearcher(scope, mcQuery);
+                using (ManagementObjectSearcher mcObj = new ManagementObjectSearcher(scope, mcQuery))
                 using (ManagementObjectCollection mcReturnObj = mcObj.Get())
                 {
                     foreach (ManagementObject o in mcReturnObj)
@@ -88,7 +88,7 @@ namespace Telsavex.ADOM.Common.WMI
                 }
                 // alternative http://msdn.microsoft.com/en-us/library/system.directoryservices.activedirectory.domain.getdomain.aspx
                 var mcQuery = new ObjectQuery("Select Domain from Win32_ComputerSystem");
-                ManagementObjectSearcher mcObj = new ManagementObjectSearcher(scope, mcQuery);
+                using (ManagementObjectSearcher mcObj = new ManagementObjectSearcher(scope, mcQuery))
                 using (ManagementObjectCollection mcReturnObj = mcObj.Get())
                 {
                     foreach (ManagementObject o in mcReturnObj)
