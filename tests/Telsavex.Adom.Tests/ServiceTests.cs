@@ -186,7 +186,8 @@ namespace Telsavex.Adom.Tests
         {
             SetPolicy(@"\Email", "SmtpServer", "127.0.0.1"); // the port is the test config's (App.config)
             DefineTask("Id=mailed;FileToRun=/bin/echo;FileToRunArguments=something else;SuccessString=installed;EmailForResults=it@adom.test");
-            DefineTask("Id=slow;FileToRun=/bin/sleep;FileToRunArguments=2;RunTimeOut=300");
+            string late = Path.Combine(folder, "late.txt");
+            DefineTask("Id=slow;FileToRun=/bin/sh;FileToRunArguments=-c \"sleep 1 && touch " + late + "\";RunTimeOut=300");
             DefineTask("Id=loud;FileToRun=/bin/sh;FileToRunArguments=-c \"yes | head -c 200000 && echo installed\";SuccessString=installed;RunTimeOut=5000");
             var service = new CommunicationService();
             service.GetUserNotifiableDownloadAndRunTasksAndExecuteNonUserNotifiable();
@@ -206,6 +207,8 @@ namespace Telsavex.Adom.Tests
             }
 
             Assert.Equal(DownloadAndRunTaskError.TimeOut, service.ExecuteTaskRun("slow"));
+            Thread.Sleep(1500);
+            Assert.False(File.Exists(late)); // the run was stopped at its timeout
             Assert.Equal(DownloadAndRunTaskError.Success, service.ExecuteTaskRun("loud")); // more output than a pipe holds
         }
 
@@ -252,6 +255,18 @@ namespace Telsavex.Adom.Tests
                 local.SetValue("floor", "2");
             }
             Assert.Equal("North 2", DescriptionUpdateTemplateResolver.GeneratateDescription("%site% %floor%", "alice", "adom.test"));
+        }
+
+        [Fact]
+        public void DirectoryPlaceholdersResolveBesideOtherPlaceholdersAndPlainText()
+        {
+            using (RegistryKey local = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Telsavex\ADOM\Policies\Computer\Description\UDF"))
+            {
+                local.SetValue("wing", "East");
+            }
+            Assert.Equal("aliceEast", DescriptionUpdateTemplateResolver.GeneratateDescription("DIRECTORY,User,sAMAccountName%wing%", "alice", "adom.test"));
+            Assert.Equal("DIRECTORY of alice", DescriptionUpdateTemplateResolver.GeneratateDescription("DIRECTORY of DIRECTORY,User,sAMAccountName", "alice", "adom.test"));
+            Assert.Equal("East REGISTRY", DescriptionUpdateTemplateResolver.GeneratateDescription("%wing% REGISTRY", "alice", "adom.test"));
         }
 
         [Fact]

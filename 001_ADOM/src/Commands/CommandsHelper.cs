@@ -417,7 +417,17 @@ namespace Telsavex.Adom.Service.Commands
                     }
                 };
 
-                method.BeginInvoke(null, null);
+                method.BeginInvoke(delegate(IAsyncResult invocation)
+                {
+                    try
+                    {
+                        method.EndInvoke(invocation);
+                    }
+                    catch (Exception ex)
+                    {
+                        LogHelper.LogError(ex);
+                    }
+                }, null);
             }
         }
         #endregion
@@ -461,7 +471,7 @@ namespace Telsavex.Adom.Service.Commands
             catch (Exception ex)
             {
                 LogHelper.LogError(ex);
-                return false;
+                return true;
             }
         }
 

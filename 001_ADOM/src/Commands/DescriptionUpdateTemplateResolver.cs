@@ -106,7 +106,7 @@ namespace Telsavex.Adom.Service.Commands
             bool isTemplateSuccessfullyResolved = false;
             if (context.PlaceholderStartingPositions.Count > 0)
             {
-                int placeholdersEndPosition = template.Length - 1;
+                int placeholdersEndPosition = template.Length;
                 string templateStr = template.ToString();
                 for (int i = context.PlaceholderStartingPositions.Keys.Count - 1; i >= 0; i--)
                 {
@@ -251,7 +251,7 @@ namespace Telsavex.Adom.Service.Commands
                         argumentsEndIndex = description.IndexOf(" ", i, endPosition - i) - 1;
                         if (argumentsEndIndex < 0)
                         {
-                            argumentsEndIndex = endPosition;
+                            argumentsEndIndex = endPosition - 1;
                         }
                         break;
                     }
@@ -300,7 +300,8 @@ namespace Telsavex.Adom.Service.Commands
                     {
                         if (description[i] != ' ')
                         {
-                            return false;
+                            startPosition = placeholderStartPosition + placeholder.SourcePlaceholder.Length; // plain text: look further
+                            return true;
                         }
                     }
                 }

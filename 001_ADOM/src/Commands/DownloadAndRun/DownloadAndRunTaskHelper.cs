@@ -193,6 +193,7 @@ namespace Telsavex.Adom.Service.Commands.DownloadAndRun
                     }
                     else
                     {
+                        taskProcess.Kill();
                         return DownloadAndRunTaskError.TimeOut;
                     }
                 }
@@ -210,20 +211,20 @@ namespace Telsavex.Adom.Service.Commands.DownloadAndRun
             {
                 if (!string.IsNullOrEmpty(SettingsManager.DonwloadAndRun.Email.SmtpServer) && !string.IsNullOrEmpty(task.EmailForResults))
                 {
-                    SmtpClient client = new SmtpClient(SettingsManager.DonwloadAndRun.Email.SmtpServer);
-
-                    MailMessage message = new MailMessage(SettingsManager.DonwloadAndRun.Email.FromEmail, task.EmailForResults);
-
-                    if (!string.IsNullOrEmpty(SettingsManager.DonwloadAndRun.Email.AdminEmail))
+                    using (SmtpClient client = new SmtpClient(SettingsManager.DonwloadAndRun.Email.SmtpServer))
+                    using (MailMessage message = new MailMessage(SettingsManager.DonwloadAndRun.Email.FromEmail, task.EmailForResults))
                     {
-                        message.CC.Add(SettingsManager.DonwloadAndRun.Email.AdminEmail);
+                        if (!string.IsNullOrEmpty(SettingsManager.DonwloadAndRun.Email.AdminEmail))
+                        {
+                            message.CC.Add(SettingsManager.DonwloadAndRun.Email.AdminEmail);
+                        }
+
+                        message.Subject = string.Format(SettingsManager.DonwloadAndRun.Email.Subject, task.Id);
+
+                        message.Body = string.Format(SettingsManager.DonwloadAndRun.Email.Body, Environment.NewLine, task.Id, task.SuccessString, output);
+
+                        client.Send(message);
                     }
-
-                    message.Subject = string.Format(SettingsManager.DonwloadAndRun.Email.Subject, task.Id);
-
-                    message.Body = string.Format(SettingsManager.DonwloadAndRun.Email.Body, Environment.NewLine, task.Id, task.SuccessString, output);
-
-                    client.Send(message);
                 }
             }
             catch (Exception ex)
