@@ -219,6 +219,7 @@ namespace Telsavex.Adom.ControlApp
                 }
                 catch (Exception e)
                 {
+                    StopLoadingAnimation();
                     LogHelper.LogError(e);
                 }
             }

@@ -253,6 +253,10 @@ namespace Telsavex.Adom.Tests
             Cache.Instance.UserPasswordExpirationTime = new QueryResult<PasswordExpiryInformation>(new PasswordExpiryInformation(PasswordExpiryStatus.NeverExpires, null));
             Assert.StartsWith("Your password never expires", Assert.Single(MainFormHelper.GenerateNotificationMessage(TimeSpan.Zero)).message);
 
+            Cache.Instance.UserPasswordExpirationTime = new QueryResult<PasswordExpiryInformation>(
+                new PasswordExpiryInformation(PasswordExpiryStatus.Value, DateTime.Now.AddHours(-2)));
+            Assert.StartsWith(SettingsManager.UserInterface.ExpirationNotification.PasswordExpiredMessage, Assert.Single(MainFormHelper.GenerateNotificationMessage(TimeSpan.Zero)).message);
+
             Cache.Instance.UserPasswordExpirationTime = new QueryResult<PasswordExpiryInformation>(); // a failed answer does not replace a good one
             Assert.Equal(ResultInformation.Cached, Cache.Instance.UserPasswordExpirationTime.AdditionalInformation);
         }

@@ -4,6 +4,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.Remoting.Channels;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
@@ -222,6 +224,35 @@ namespace Telsavex.Adom.Tests
                 form.Show();
                 var list = ControlAppTests.Field<ListBox>(form, "listTasks");
                 Assert.Contains("listed", list.Items.Cast<object>().Select(list.GetItemText));
+            }
+        }
+
+        [Fact]
+        public void TheTasksManagerIsReadyForAnotherRunAfterARunTheServiceWasDownFor()
+        {
+            ServiceAndAppChannels.Service();
+            DefineTask("Id=listed;FileToRun=/bin/true");
+            using (UserNotificationHelper.MainForm = new MainForm(startMinimized: true))
+            using (var form = new DownloadAndRunTasksManagerForm())
+            {
+                form.Show();
+                var run = ControlAppTests.Field<Button>(form, "btnRun");
+                CommunicationHelper.CleanUpServerSide();
+                try
+                {
+                    typeof(DownloadAndRunTasksManagerForm).GetMethod("btnRun_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
+                    Assert.Equal("Cancel", run.Text);
+                    for (int i = 0; i < 100 && run.Text == "Cancel"; i++)
+                    {
+                        Application.DoEvents();
+                        Thread.Sleep(50);
+                    }
+                }
+                finally
+                {
+                    ChannelServices.RegisterChannel((IChannel)typeof(CommunicationHelper).GetMethod("GetServerChannel", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null), false);
+                }
+                Assert.Equal("&Run Task", run.Text);
             }
         }
 

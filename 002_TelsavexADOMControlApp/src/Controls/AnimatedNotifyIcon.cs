@@ -23,6 +23,7 @@ namespace Telsavex.Adom.ControlApp.Controls
         protected override void Dispose(bool disposing)
         {
             this.disposing = true;
+            Animate(false);
             if (disposing && (components != null))
             {
                 components.Dispose();
@@ -227,8 +228,8 @@ namespace Telsavex.Adom.ControlApp.Controls
             {
                 animatedIcon.SelectActiveFrame(
                     System.Drawing.Imaging.FrameDimension.Time, frameNum);
-                precachedIcons[frameNum] = Icon.FromHandle(
-                    new Bitmap(animatedIcon).GetHicon()); // a 32 bpp copy: an icon made from an indexed GIF frame can't be drawn under Mono
+                using (Bitmap frame = new Bitmap(animatedIcon)) // a 32 bpp copy: an icon made from an indexed GIF frame can't be drawn under Mono
+                    precachedIcons[frameNum] = Icon.FromHandle(frame.GetHicon());
             }
 
             return precachedIcons[frameNum];

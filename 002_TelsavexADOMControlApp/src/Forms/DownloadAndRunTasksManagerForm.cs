@@ -417,6 +417,12 @@ namespace Telsavex.Adom.ControlApp.Forms
 						btnRun.Enabled = true;
 					}
 				}
+				else
+				{
+					LoadTasks();
+					btnRun.Text = "&Run Task";
+					btnRun.Enabled = true;
+				}
 			}
 			else
 			{

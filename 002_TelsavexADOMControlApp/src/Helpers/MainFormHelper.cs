@@ -260,7 +260,7 @@ namespace Telsavex.Adom.ControlApp.Helpers
                 if (expirationMaximumNotifiebleTimeSpan >= expirationObjectTimeSpan ||
                     expirationMaximumNotifiebleTimeSpan <= TimeSpan.Zero)
                 {
-                    if (expirationObjectTimeSpan.Days >= 0)
+                    if (expirationObjectTimeSpan >= TimeSpan.Zero)
                     {
                         message =
                             String.Format(normalMessageFormat,
