@@ -419,8 +419,7 @@ namespace Telsavex.Adom.ControlApp.Forms
 				}
 				else
 				{
-					LoadTasks();
-					btnRun.Text = "&Run Task";
+					btnRun.Text = "&Run Task"; // the service was not available: the worker told the user so
 					btnRun.Enabled = true;
 				}
 			}
