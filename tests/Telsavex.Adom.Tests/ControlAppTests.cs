@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.Remoting.Channels;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using Telsavex.Adom.CommonTypes.DownloadAndRun;
@@ -105,7 +104,7 @@ namespace Telsavex.Adom.Tests
             }
             finally
             {
-                ChannelServices.RegisterChannel((IChannel)typeof(CommunicationHelper).GetMethod("GetServerChannel", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null), false);
+                ServiceAndAppChannels.Reopen("GetServerChannel");
             }
         }
 
@@ -120,7 +119,7 @@ namespace Telsavex.Adom.Tests
             }
             finally
             {
-                ChannelServices.RegisterChannel((IChannel)typeof(CommunicationHelper).GetMethod("GetClientChannel", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null), false);
+                ServiceAndAppChannels.Reopen("GetClientChannel");
             }
         }
 

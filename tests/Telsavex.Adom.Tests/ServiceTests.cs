@@ -62,6 +62,12 @@ namespace Telsavex.Adom.Tests
             }
             return CommunicationHelper.CommunicationService;
         }
+
+        /// <summary>Registers again a channel a test took down, as CommunicationHelper's GetServerChannel or GetClientChannel builds it</summary>
+        public static void Reopen(string channelGetter)
+        {
+            ChannelServices.RegisterChannel((IChannel)typeof(CommunicationHelper).GetMethod(channelGetter, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null), false);
+        }
     }
 
     public class ServiceTests : IDisposable
@@ -250,7 +256,7 @@ namespace Telsavex.Adom.Tests
                 }
                 finally
                 {
-                    ChannelServices.RegisterChannel((IChannel)typeof(CommunicationHelper).GetMethod("GetServerChannel", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null), false);
+                    ServiceAndAppChannels.Reopen("GetServerChannel");
                 }
                 Assert.Equal("&Run Task", run.Text);
             }
